@@ -1,0 +1,26 @@
+using System;
+
+using n_FunctionList;
+using n_UnitList;
+
+namespace n_CallList
+{
+    public static class CallList
+    {
+        private static string[] FunctionCallList;
+
+        public static void Clear()
+        {
+            FunctionCallList=new string[FunctionList.length];
+            for(int i=0;i<FunctionCallList.Length;i++)
+            {
+                FunctionCallList[i]="";
+            }
+        }
+		
+		public static string GetSubFunction(int Index)
+		{
+			return FunctionCallList[Index];
+		}
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using n_Assets;
+using n_Overwork;
+using n_Platform;
+using n_MyTimer;
+using n_MatrixCore;
+using n_MyIns;
+using n_EXP;
+using n_Language; 
+using G = n_MyGlobal.MyGlobal;
+using S = n_MainSystemData.SystemData;
+using n_Timer136; 
+using n_Shape; 
+using n_GroupList; 
+using n_Mouse_Event; 
+using n_Matrix_Event; 
+using n_FileTool; 
+using n_GUIcoder; 
+using n_GUIset; 
+using n_GUICommon; 
+using n_SpineSlotBox; 
+using n_GUIDesigner;
+using n_IfElseIns;
+using n_CondiEndIns;
+
+
+using n_DebugConsole;
+
+namespace n_ElseIns
+{
+	public class ElseIns:MyIns
+	{
+	      const int W=49;
+	      public IfElseIns InsStart;
+	      public CondiEndIns InsEnd;
+	      
+	      public ElseIns():base()
+		 {
+		   Width=W;  Height=GUIset.ExpFont.Height+4;
+		 }
+	      public void SetUserValue(String vName,String vGroupMes,int vX,int vY,int vAngle)
+            {   
+               Name=vName;GroupMes=vGroupMes;
+               SX=vX;  SY=vY;      
+            }
+	      
+            public override void UserMouseClick(int mX,int mY)       
+         {
+            InsStart.DisableElse();
+         }
+          public override void UserMouseMove(bool isMouseOn,int mX,int mY)  { }
+         
+         public override void Draw1(Graphics g)//overwrite
+         {
+             if (isNewTick!=0) return; 
+             
+             Rectangle drawRECT=new Rectangle(SX,SY,W,Height);
+             GraphicsPath gp=Shape.CreateRoundedRectanglePath(drawRECT);
+             g.FillPath(FlowBackColor,gp);
+             if (isMouseOn) g.DrawString(Language.DelElse,GUIset.ExpFont,FlowForeColor,SX+3,SY+2);
+             else g.DrawString(Language.Else,GUIset.ExpFont,FlowForeColor,SX+3,SY+2);
+          }
+	}
+}

@@ -1,0 +1,118 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using n_Assets;
+using n_Overwork;
+using n_Platform;
+using n_MyTimer;
+using n_MatrixCore;
+using n_MyIns;
+using n_EXP;
+using n_Language; 
+using G = n_MyGlobal.MyGlobal;
+using S = n_MainSystemData.SystemData;
+using n_Timer136; 
+using n_Shape; 
+using n_GroupList; 
+using n_Mouse_Event; 
+using n_Matrix_Event; 
+using n_FileTool; 
+using n_GUIcoder; 
+using n_GUIset; 
+using n_GUICommon; 
+using n_SpineSlotBox; 
+using n_GUIDesigner;
+using n_ElseIns;
+using n_CondiEndIns;
+
+
+using n_DebugConsole;
+
+namespace n_IfElseIns
+{
+	public class IfElseIns:MyIns
+	{
+	      public EXP MyEXP;
+	      public ElseIns ElseIns;
+	      public CondiEndIns InsEnd;
+	      
+	      public IfElseIns():base()
+		 {
+		   if (Language.isChinese) MyEXP=new EXP(this,35,0);
+		   else MyEXP=new EXP(this,17,0);
+		   MyEXP.ExpChanged+=new EXP.deleExpChanged(ExpChanged);
+		 }
+	      public void SetUserValue(String vName,String vGroupMes,String vMes,int vX,int vY,int vAngle)
+            {   
+               Name=vName;GroupMes=vGroupMes; 
+               MyEXP.Set(vMes);
+               SX=vX;  SY=vY;      
+            }
+	      public void ExpChanged()
+            {
+                 Width=6+MyEXP.X+MyEXP.Width; Height=MyEXP.Height;
+                //----------
+                 if (PreIns!=null) FormatLocation(PreIns);
+            }
+         
+         public void EnableElse()
+            {    
+               ElseIns=new ElseIns();
+               ElseIns.SetUserValue(GUICommon.SearchName(G.CGPanel),GroupMes,0,0,0);
+               ElseIns.InsEnd=InsEnd;
+               ElseIns.NextIns=InsEnd;
+               ElseIns.PreIns=InsEnd.PreIns;
+               ElseIns.InsStart=(IfElseIns)InsEnd.InsStart;
+               
+               InsEnd.PreIns.NextIns=ElseIns;
+               InsEnd.PreIns=ElseIns;
+               
+               G.CGPanel.myModuleList.Add(ElseIns);
+               FormatLocation(this);
+               
+	      }
+	      public void DisableElse()
+            {
+               ElseIns.InsEnd.PreIns=ElseIns.PreIns;
+               ElseIns.PreIns.NextIns=ElseIns.InsEnd;
+               
+               MyIns qs=ElseIns;
+               MyIns se=ElseIns.InsEnd;
+               for (;qs!=se;qs=qs.NextIns)
+                   qs.Remove();
+               
+               
+               ElseIns=null;
+               FormatLocation(this);
+	      }
+	      
+          public override void UserMouseClick(int mX,int mY)
+         {
+            MyEXP.MouseClick(mX-SX,mY-SY);
+         }
+          public override void UserMouseMove(bool isMouseOn,int mX,int mY)
+         {
+            MyEXP.MouseMove(isMouseOn,mX-SX,mY-SY);
+         }
+         
+         public override void Draw1(Graphics g)//overwrite
+         {
+             if (isNewTick!=0) return;
+             
+             int detH=MyEXP.Height-(GUIset.ExpFont.Height+4);
+             int tSX=SX;     int tSY=SY;       
+             //--draw line--
+               int xSY=InsEnd.SY;
+               g.FillRectangle(FlowBackColor,tSX,tSY+5+detH,5,(xSY-tSY));
+             
+             Rectangle drawRECT=new Rectangle(tSX,tSY+detH,6+MyEXP.X+MyEXP.Width,GUIset.ExpFont.Height+4);
+             GraphicsPath gp=Shape.CreateRoundedRectanglePath(drawRECT);
+             g.FillPath(FlowBackColor,gp);
+             g.DrawString(Language.If,GUIset.ExpFont,FlowForeColor,tSX+3,tSY+2+detH);
+             
+             //----------
+               MyEXP.Draw(g,0-Width/2,0-Height/2);
+          }
+	}
+}
