@@ -119,7 +119,7 @@ namespace n_ImageEditPanel
 			this.Width=Width;
 			this.Height=Height;
 
-			Cursor cur=new Cursor(System.AppDomain.CurrentDomain.BaseDirectory+"Resource\\myPointEdit.cur");
+			Cursor cur=new Cursor(System.AppDomain.CurrentDomain.BaseDirectory+"Resource/myPointEdit.cur");
 			this.Cursor=cur;
 
 			//引擎初始化
@@ -302,11 +302,11 @@ namespace n_ImageEditPanel
 						{g.DrawLine(EageLine,StartX,i,StartX+W,i);}
 					}
 				}
-			} 
 			
-			g.DrawRectangle(System.Drawing.Pens.OrangeRed
+				g.DrawRectangle(System.Drawing.Pens.OrangeRed
 				,StartX,StartY,BackBitmap.Width*FlScale,BackBitmap.Height*FlScale
 				);
+			}
 
 			#region 画笔跟随鼠标
 			int tx=MouseX*FlScale;

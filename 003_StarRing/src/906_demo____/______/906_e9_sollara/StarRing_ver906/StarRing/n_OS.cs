@@ -19,8 +19,8 @@ namespace n_OS
 
         public static void Init()
         {
-            PATH_S = "\\";
-            PATH_SC = '\\';
+            PATH_SC = System.IO.Path.DirectorySeparatorChar;
+            PATH_S = PATH_SC.ToString();
             SystemRoot = AppDomain.CurrentDomain.BaseDirectory;
             int lastSeparator = SystemRoot.Remove(SystemRoot.Length - 1).LastIndexOf(PATH_SC);
             SystemPrePath = SystemRoot.Remove(lastSeparator + 1);
