@@ -13,9 +13,7 @@ public class ImageEditorTests
 {
 	static ImageEditorTests()
 	{
-		//the test host's base folder has no trailing separator, as the program's has
-		AppDomainSetup setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
-		setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+		TestHost.ProgramBase();
 	}
 
 	static string TempImage(Color left, Color right)

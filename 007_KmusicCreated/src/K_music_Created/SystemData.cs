@@ -42,7 +42,7 @@ namespace n_MusicSystemData
 
         public static void Save()
         {
-            stream = File.Open(OS.SystemRoot + SysDataPath, FileMode.Open);
+            stream = File.Open(OS.SystemRoot + SysDataPath, FileMode.Create);
             bin = new BinaryFormatter();
             bin.Serialize(stream, StopAfterKeyUp);
             bin.Serialize(stream, SoundIndex);

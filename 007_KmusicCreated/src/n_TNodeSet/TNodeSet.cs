@@ -81,7 +81,7 @@ namespace n_TNodeSet
         ////////////////////////////////
 		public void Open(string Text, bool Old)
 		{
-			string[] Str = Text.TrimEnd(',').Split(',');
+			string[] Str = Text.TrimEnd(',').Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 			Clear();
 			for(int i = 0; i < Str.Length; i++)
 			{
