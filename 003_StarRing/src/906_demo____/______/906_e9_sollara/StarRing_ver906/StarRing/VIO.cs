@@ -20,7 +20,7 @@ namespace n_OS
         }
         public static void SaveTextFile(string path, string text)
         {
-            File.WriteAllText(Local(path), text, Encoding.UTF8);
+            File.WriteAllText(Local(path), text, new UTF8Encoding(false));
         }
         public static bool FileExists(string path)
         {
