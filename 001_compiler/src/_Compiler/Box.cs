@@ -6,7 +6,7 @@ using i_Compiler;
 
 using n_OS;
 using n_Config;
-using n_CPUType;
+using n_PyCPUType;
 using n_ET;
 using n_Interrupt;
 using n_CodeData;

@@ -276,7 +276,7 @@ namespace n_Accidence
                                 for (; endIndex != i; endIndex--)
                                 {
                                     wd = StrBuilder.ToString();
-                                    if (n_COper.COper.isExist(wd))
+                                    if (n_PyCOper.COper.isExist(wd))
                                     {
                                         break;
                                     }

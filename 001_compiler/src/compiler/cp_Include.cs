@@ -163,7 +163,7 @@ namespace n_Include
             FileIndex = n_UseFileList.UseFileList.GetNumber();
             n_UseFileList.UseFileList.Add(CurrentFilePath);
 
-            f = CurrentFilePath.Remove(CurrentFilePath.LastIndexOf("\\") + 1);
+            f = CurrentFilePath.Remove(CurrentFilePath.LastIndexOfAny(new Char[] { '\\', n_OS.OS.PATH_SC }) + 1);
 
             z = src.Split('\n');
             outc = new StringBuilder();
@@ -247,7 +247,9 @@ namespace n_Include
                     //将CPU配置信息加入到代码中
 
                     //将CPU配置文件添加到文件包含类中
+                    n_Config.Config.ChipIndex = n_Config.Config.ChipNumber;
                     ChipCPUPath = n_Config.Config.GetSystemFilePathFromCPUType();
+                    n_Config.Config.ChipIndex = 0;
                     //将CPU配置文件内容添加到编译字符串中
                     ChipCPUCode = i_Compiler.Compiler.OpenCompileFile(ChipCPUPath);
 
@@ -285,7 +287,7 @@ namespace n_Include
             {
                 String ChipType = Line.Remove(0, ChipHead.Length);
                 n_Config.Config.AddCPU(LineIndex, ChipType);
-                return true;
+                return n_PyCPUType.CPUType.isExist(ChipType);
             }
 
             return false;

@@ -1,6 +1,6 @@
 namespace n_ASM
 {
-    public static class ASM
+    public static partial class ASM
     {
         public static void Init()
         {

@@ -6,7 +6,7 @@ using n_PyParse;
 using n_PyParseNet;
 using n_PyStructList;
 using n_PyStructNode;
-using n_PyVarType;
+using n_VarType;
 using n_PyWordList;
 
 //结构体的定义记录

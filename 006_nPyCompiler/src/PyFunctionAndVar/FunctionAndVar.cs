@@ -10,7 +10,7 @@ using n_PyFunctionNode;
 using n_PyUnitList;
 using n_PyVarList;
 using n_PyVarNode;
-using n_PyVarType;
+using n_VarType;
 using n_PyWordList;
 
 //函数定义的记录
@@ -85,7 +85,7 @@ namespace n_PyFunctionAndVar
                     string ParamName = WordList.GetWord(MemberIndex);
 
                     //在函数的实参中预先定义了一批'VarNode'对象,它们都是非全局区域的
-                    VarNode TempVar = new VarNode(ParamName, FunctionIndex, MemberIndex, false);
+                    VarNode TempVar = new VarNode(ParamName, FunctionIndex, MemberIndex, true);
                     FParam = FParam + VarList.Add(TempVar) + " ";
                 }
 

@@ -5,7 +5,7 @@ using n_PyParseNet;
 using n_PyParse;
 using n_PyStructList;
 using n_PyStructNode;
-using n_PyVarType;
+using n_VarType;
 using n_PyVarList;
 using n_PyVarNode;
 using n_PyUnitList;

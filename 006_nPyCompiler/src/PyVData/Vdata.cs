@@ -4,7 +4,7 @@ using n_PyET;
 using n_PyConstString;
 using n_PyParse;
 using n_PyParseNet;
-using n_PyVarType;
+using n_VarType;
 using n_PyVdataList;
 using n_PyVdataNode;
 using n_PyWordList;

@@ -3,7 +3,7 @@ using System;
 using n_PyET;
 using n_PyParseNet;
 using n_PyParse;
-using n_PyVarType;
+using n_VarType;
 using n_PyVarList;
 using n_PyVarNode;
 using n_PyUnitList;

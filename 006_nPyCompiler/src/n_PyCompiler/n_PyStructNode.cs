@@ -32,7 +32,7 @@ namespace n_PyStructNode
             MemberList = vMemberList;
             UnitName = vUnitName;
             Size = -1;//无效
-            StoreType = n_PyVarType.VarType.VBase;
+            StoreType = n_VarType.VarType.VBase;
             TargetMemberName = null;//结构在解析语法时禁止本语句，因此不需要引用
             isStruct = true;
             ArrayNumber = -1;

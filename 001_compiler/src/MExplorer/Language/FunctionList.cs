@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using n_Parser;
 using n_UnitList;
-using n_ParserTreeNode;
 using n_FunctionNode;
 using n_VarList;
 

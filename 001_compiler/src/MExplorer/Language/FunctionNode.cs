@@ -1,7 +1,6 @@
 using System;
 
 using n_VarList;
-using n_ParserTreeNode;
 using n_UnitList;
 
 namespace n_FunctionNode

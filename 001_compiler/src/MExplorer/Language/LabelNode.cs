@@ -1,4 +1,3 @@
-using n_ParserTreeNode;
 
 namespace n_LabelNode
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using n_UnitList;
-using n_ParserTreeNode;
 using n_StructNode;
 
 namespace n_StructList

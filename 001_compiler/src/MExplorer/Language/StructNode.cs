@@ -1,7 +1,6 @@
 using System;
 
 using n_VarType;
-using n_Token_TypeName;
 
 namespace n_StructNode
 {

@@ -22,5 +22,11 @@ namespace n_CallList
 		{
 			return FunctionCallList[Index];
 		}
+		
+		//记录函数 Index 调用了函数 SubIndex
+		public static void AddSubFunction(int Index,string SubIndex)
+		{
+			FunctionCallList[Index]+=SubIndex+" ";
+		}
     }
 }

@@ -84,7 +84,7 @@ namespace n_Compiler {
             n_Config.Config.Init();
             n_KeyWord.KeyWord.Init();
             
-            n_COper.COper.LoadFile();
+            n_PyCOper.COper.LoadFile();
             n_Operation.Operation.LoadFile();
             n_Macro.Macro.LoadFile       ();
             n_Box.Box.LoadFile();

@@ -180,7 +180,10 @@ namespace n_PyExpression
         }
         static string 数组分量运算(bool isEnd, int Index)
         {
+            bool left = isLeft;
+            isLeft = false;
             string code = 表达式(int.Parse(n_PyParseNet.ParseNet.NodeSet[Index][(int)n_PyGramma.Gramma.LineType.LineIndex]));
+            isLeft = left;
             if (isEnd && isLeft)
             {
                 code += "STORE_SUBSCR\n";
@@ -205,7 +208,7 @@ namespace n_PyExpression
             int addr_index = 0;
             if (isLeft && isEnd)
             {
-                if (n_PyVarList.VarList.CanDefineStatic(Word))
+                if (变量索引(Word) == -1)
                 {
                     n_PyVarNode.VarNode newvar = new n_PyVarNode.VarNode(Word, -1, Index, true);
                     n_PyVarList.VarList.Add(newvar);
@@ -214,14 +217,14 @@ namespace n_PyExpression
                 }
                 else
                 {
-                    int StaticVarIndex = n_PyVarList.VarList.GetStaticIndex(Word);
+                    int StaticVarIndex = 变量索引(Word);
                     addr_index = n_PyVarList.VarList.Get(StaticVarIndex).Addr;
                 }
                 return "STORE_FAST " + addr_index + "\n";
             }
             else
             {
-                int StaticVarIndex = n_PyVarList.VarList.GetStaticIndex(Word);
+                int StaticVarIndex = 变量索引(Word);
                 if (StaticVarIndex == -1)
                 {
                     n_PyET.ET.WriteParseError(Index, "变量尚未初始化:" + Word);
@@ -233,6 +236,28 @@ namespace n_PyExpression
                 return "LOAD_FAST " + addr_index + "\n";
             }
         }
+        //先找当前函数的参数, 再找全局变量
+        static int 变量索引(string Word)
+        {
+            int Result = -1;
+            for (int i = 0; i < n_PyVarList.VarList.length; i++)
+            {
+                n_PyVarNode.VarNode v = n_PyVarList.VarList.Get(i);
+                if (v.Name != Word || !v.Static)
+                {
+                    continue;
+                }
+                if (!n_PyDeploy.Deploy.AddMain && v.FunctionIndex == n_PyDeploy.Deploy.FunctionIndex)
+                {
+                    return i;
+                }
+                if (v.FunctionIndex == -1)
+                {
+                    Result = i;
+                }
+            }
+            return Result;
+        }
          static string 函数调用(int Index)
         {
              n_PyDeploy.Deploy.ExpLevel++;
@@ -242,6 +267,11 @@ namespace n_PyExpression
             int VisitGlobal = -1;
             n_PyParse.Parse.GetMemberNames(n_PyDeploy.Deploy.UnitName, mindex, ref Visitword, ref VisitGlobal);
             int Findex = n_PyVarList.VarList.GetStaticIndex(Visitword.Remove(0,2));
+            if (n_PyFunctionList.FunctionList.GetDirectIndex(Visitword) == -1)
+            {
+                n_PyET.ET.WriteParseError(VisitGlobal, "未定义的函数: " + Visitword.Remove(0, 2));
+                return null;
+            }
             code += "LOAD_GLOBAL " + n_PyVarList.VarList.Get(Findex).Addr + "\n";
 
             int indindex = int.Parse(n_PyParseNet.ParseNet.NodeSet[Index][3]);

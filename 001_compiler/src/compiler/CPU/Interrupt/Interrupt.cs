@@ -29,6 +29,12 @@ namespace n_Interrupt
             ChipIndex=Index;
         }
 
+        //添加一个中断: 地址 函数索引 词索引
+        public static void Add(string Line)
+        {
+            IntSet[ChipIndex]+=Line+"\n";
+        }
+
         public static bool isUsed(int Addr)
         {
             if(IntSet[ChipIndex]==null)

@@ -3,7 +3,6 @@ using System;
 using n_Compiler;
 using n_OS;
 using n_ET;
-using n_IL;
 
 namespace n_VM_Assembler
 {

@@ -148,6 +148,7 @@ namespace n_Macro
 				//判断宏并实施替换
 				Split=Cut[i].Split(' ');
 				string Rule=GetRule(Split[0]);
+				if(Rule==null) continue;
 				string[] Lib=Rule.TrimEnd('\n').Split('\n');
 				string[] Para=Lib[0].Split(' ');
 				if(Lib.Length==1)
@@ -232,7 +233,7 @@ namespace n_Macro
 					}
 				}
 			}
-			ET.ShowError("未知的汇编运算定义:"+Name);
+			ET.WriteLineError(0,0,"未知的汇编运算定义:"+Name);
 			return null;
 		}
 		

@@ -18,6 +18,7 @@ namespace n_Opti
         public static void Run()
         {
             int start_f = n_Config.Config.GetStartFunction();
+            if (start_f == -1) return;
 
             FunctionList.Get(start_f).isUsed = true;
 
@@ -43,6 +44,7 @@ namespace n_Opti
                 for (int i = 0; i < lines.Length; i++)
                 {
                     int f = int.Parse(lines[i]);
+                    if (FunctionList.Get(f).isUsed == true) continue;
                     FunctionList.Get(f).isUsed = true;
                     SetSubUsed(f);
                 }

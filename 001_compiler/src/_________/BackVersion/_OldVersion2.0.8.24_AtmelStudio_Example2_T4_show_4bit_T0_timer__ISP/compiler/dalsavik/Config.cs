@@ -1,12 +1,10 @@
 using System;
-using n_CPUType;
+using n_PyCPUType;
 using n_CodeData;
 using n_ET;
-using n_Function;
 using n_FunctionList;
 using n_FunctionNode;
 using n_Interrupt;
-using n_LineAndProcess;
 using n_OS;
 using n_VarList;
 using n_VarType;

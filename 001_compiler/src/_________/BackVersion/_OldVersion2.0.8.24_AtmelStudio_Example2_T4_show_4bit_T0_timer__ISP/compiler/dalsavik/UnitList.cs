@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using n_UnitNode;
 using n_ET;
-using n_UnitType;
-using n_FunctionType;
 using n_FunctionNode;
 
 namespace n_UnitList

@@ -29,7 +29,7 @@ namespace n_PyOperation
             string UTypeHead = "uint";
             string STypeHead = "int";
 
-            if (n_PyVarType.VarType.BaseType.isUint(Type1) && n_PyVarType.VarType.BaseType.isUint(Type2))
+            if (n_VarType.VarType.BaseType.isUint(Type1) && n_VarType.VarType.BaseType.isUint(Type2))
             {
                 Type1 = Type1.Remove(0, UTypeHead.Length);
                 Type2 = Type2.Remove(0, UTypeHead.Length);
@@ -41,7 +41,7 @@ namespace n_PyOperation
                 return false;
             }
 
-            if (n_PyVarType.VarType.BaseType.isSint(Type1) && n_PyVarType.VarType.BaseType.isSint(Type2))
+            if (n_VarType.VarType.BaseType.isSint(Type1) && n_VarType.VarType.BaseType.isSint(Type2))
             {
                 Type1 = Type1.Remove(0, STypeHead.Length);
                 Type2 = Type2.Remove(0, STypeHead.Length);
@@ -53,7 +53,7 @@ namespace n_PyOperation
                 return false;
             }
 
-            if (n_PyVarType.VarType.isSysRefer(Type1) && n_PyVarType.VarType.isSysRefer(Type2))
+            if (n_VarType.VarType.isSysRefer(Type1) && n_VarType.VarType.isSysRefer(Type2))
             {
                 return true;
             }
@@ -119,7 +119,7 @@ namespace n_PyOperation
             #endregion 如果运算结束后的类型已经确定
 
             #region 如果当前运算类型确定为无符号
-            if (n_PyVarType.VarType.BaseType.isUint(Type))
+            if (n_VarType.VarType.BaseType.isUint(Type))
             {
                 if (CanSwitch(Types[0], Type))
                 {
@@ -131,7 +131,7 @@ namespace n_PyOperation
             #endregion 如果当前运算类型确定为无符号
 
             #region 如果当前运算类型确定为有符号
-            if (n_PyVarType.VarType.BaseType.isSint(Type))
+            if (n_VarType.VarType.BaseType.isSint(Type))
             {
                 if (CanSwitch(Types[1], Type))
                 {
@@ -199,11 +199,11 @@ namespace n_PyOperation
             //位运算
             if ((Oper == "&" || Oper == "|" || Oper == "^" ||
                 Oper == "&=" || Oper == "|=" || Oper == "^=") && Type1 == Type2 && 
-                (n_PyVarType.VarType.BaseType.isUint(Type1) || Type1 == "bit"))
+                (n_VarType.VarType.BaseType.isUint(Type1) || Type1 == "bit"))
             {
                 return Type1;
             }
-            if ((Oper == ">>" || Oper == "<<" || Oper == ">>=" || Oper == "<<=") && (n_PyVarType.VarType.BaseType.isUint(Type1) && n_PyVarType.VarType.BaseType.isUint(Type2)))
+            if ((Oper == ">>" || Oper == "<<" || Oper == ">>=" || Oper == "<<=") && (n_VarType.VarType.BaseType.isUint(Type1) && n_VarType.VarType.BaseType.isUint(Type2)))
             {
                 return Type1;
             }
@@ -253,7 +253,7 @@ namespace n_PyOperation
             string UTypeHead = "uint";
             string STypeHead = "int";
 
-            if (Oper == "~" && (Type == "bit" || n_PyVarType.VarType.BaseType.isUint(Type)))
+            if (Oper == "~" && (Type == "bit" || n_VarType.VarType.BaseType.isUint(Type)))
             {
                 return Type;
             }
@@ -263,36 +263,36 @@ namespace n_PyOperation
             }
 
             if ((Oper == "+" || Oper == "-") && 
-                (n_PyVarType.VarType.BaseType.isSint(Type) || Type == "float"))
+                (n_VarType.VarType.BaseType.isSint(Type) || Type == "float"))
             {
                 return Type;
             }
 
-            if (Oper == "*" && n_PyVarType.VarType.isPointer(Type))
+            if (Oper == "*" && n_VarType.VarType.isPointer(Type))
             {
-                Type = n_PyVarType.VarType.GetPointerMemberType(Type);
-                Type = n_PyVarType.VarType.AddSysRefer(Type);
+                Type = n_VarType.VarType.GetPointerMemberType(Type);
+                Type = n_VarType.VarType.AddSysRefer(Type);
 
                 return Type;
             }
 
             if (Oper == "&")
             {
-                return n_PyVarType.VarType.AddPointerForType(Type);
+                return n_VarType.VarType.AddPointerForType(Type);
             }
 
             //属于改写转换
-            if (Oper == "(" + UTypeHead + ")" && n_PyVarType.VarType.BaseType.isSint(Type))
+            if (Oper == "(" + UTypeHead + ")" && n_VarType.VarType.BaseType.isSint(Type))
             {
                 return Type.Replace(STypeHead, UTypeHead);
             }
-            if (Oper == "(" + STypeHead + ")" && n_PyVarType.VarType.BaseType.isUint(Type))
+            if (Oper == "(" + STypeHead + ")" && n_VarType.VarType.BaseType.isUint(Type))
             {
                 return Type.Replace(UTypeHead, STypeHead);
             }
 
             if ((Oper == "++" || Oper == "--") &&
-                (n_PyVarType.VarType.BaseType.isUint(Type) || n_PyVarType.VarType.BaseType.isSint(Type)))
+                (n_VarType.VarType.BaseType.isUint(Type) || n_VarType.VarType.BaseType.isSint(Type)))
             {
                 return Type;
             }
@@ -300,7 +300,7 @@ namespace n_PyOperation
             if (Oper.StartsWith("(" + UTypeHead) && Oper != "(" + UTypeHead + ")")
             {
                 string Rename = Oper.Remove(Oper.Length - 1).Remove(0, 1);
-                if (n_PyVarType.VarType.BaseType.isUint(Type) && Type != Rename)
+                if (n_VarType.VarType.BaseType.isUint(Type) && Type != Rename)
                 {
                     return Rename;
                 }
@@ -309,7 +309,7 @@ namespace n_PyOperation
             if (Oper.StartsWith("(" + STypeHead) && Oper != "(" + STypeHead + ")")
             {
                 string Rename = Oper.Remove(Oper.Length - 1).Remove(0, 1);
-                if (n_PyVarType.VarType.BaseType.isSint(Type) && Type != Rename)
+                if (n_VarType.VarType.BaseType.isSint(Type) && Type != Rename)
                 {
                     return Rename;
                 }

@@ -233,7 +233,7 @@ namespace n_PyParse
                 {
                     if (is_comp)
                     {
-                        Type += n_PyVarType.VarType.VBase + " " + Name;
+                        Type += n_VarType.VarType.VBase + " " + Name;
                     }
                     else
                     {
@@ -253,7 +253,7 @@ namespace n_PyParse
             string VdataElementName = null;
             if (IDIndex == -1)
             {
-                VdataElementName = n_PyVarType.VarType.VBase;
+                VdataElementName = n_VarType.VarType.VBase;
             }
             else
             {

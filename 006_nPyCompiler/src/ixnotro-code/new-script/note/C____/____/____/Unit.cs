@@ -4,7 +4,6 @@ using n_PyET;
 using n_PyVarList;
 using n_PyWordList;
 using n_PyUnitList;
-using n_PyUnitPos;
 using n_PyUnitNode;
 using n_PyParseNet;
 
