@@ -106,7 +106,7 @@ namespace n_PyCompiler
             //任何文件带Init的都可能留有垃圾，务必初始化之，注意添加顺序！！
             n_PyKeyWord.KeyWord.Init();
             n_PyCOper.COper.LoadFile();
-            n_PyOperation.Operation.LoadFile();
+            n_Operation.Operation.LoadFile();
             n_PyInclude.Include.Init();
             n_PyWordList.WordList.Init();
             n_PyAccidence.Accidence.Init();
@@ -204,7 +204,7 @@ namespace n_PyCompiler
         private static void Reset()
         {
             n_PyET.ET.Clear();
-            n_PyCDebug.Debug.Clear();
+            n_CDebug.Debug.Clear();
             n_PyConfig.Config.Reset();
             n_PyParam.Param.Clear();
             n_PyOpti.Opti.Reset();

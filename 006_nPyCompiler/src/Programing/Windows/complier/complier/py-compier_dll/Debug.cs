@@ -1,4 +1,4 @@
-namespace n_PyCDebug
+namespace n_CDebug
 {
     public static class Debug
     {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace n_PyOperation
+namespace n_Operation
 {
     public static class Operation
     {
