@@ -9,7 +9,6 @@ using n_MyTextBox;
 using n_MyButton;
 using n_MyLabel;
 
-using n_IniFile;
 using n_GNote;
 using n_Debug;
 

@@ -2,30 +2,17 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using n_Assets;
-using n_Overwork;
-using n_Platform;
-using n_MyTimer;
-using n_MatrixCore;
 using n_MyIns;
 using n_EXP;
 using n_Language; 
-using G = n_MyGlobal.MyGlobal;
 using S = n_MainSystemData.SystemData;
-using n_Timer136; 
 using n_Shape; 
 using n_GroupList; 
-using n_Mouse_Event; 
-using n_Matrix_Event; 
-using n_FileTool; 
 using n_GUIcoder; 
 using n_GUIset; 
 using n_GUICommon; 
-using n_SpineSlotBox; 
-using n_GUIDesigner;
 
 
-using n_DebugConsole;
 
 namespace n_WaitIns
 {

@@ -1,3 +1,4 @@
+using n_Interface;
 namespace n_VM
 {
     public static class VM 
@@ -558,19 +559,19 @@ namespace n_VM
 						break;
 						
 					case (int)AVM.IDefine.ELP_APP8_B_T:
-						Mem.Set_uint8(TDP, A);
+						Mem.Set_uint8(TDP, B);
 					    TDP += 1;
 						break;
 					case (int)AVM.IDefine.ELP_APP16_B_T:
-						Mem.Set_uint16(TDP, A);
+						Mem.Set_uint16(TDP, B);
 					    TDP += 2;
 						break;
 					case (int)AVM.IDefine.ELP_APP24_B_T:
-						Mem.Set_uint24(TDP, A);
+						Mem.Set_uint24(TDP, B);
 					    TDP += 3;
 						break;
 					case (int)AVM.IDefine.ELP_APP32_B_T:
-						Mem.Set_uint32(TDP, A);
+						Mem.Set_uint32(TDP, B);
 					    TDP += 4;
 						break;
 						
@@ -1059,7 +1060,7 @@ namespace n_VM
 
 		private static void 返回() 
 		{
-			if (SP >= BASE_LENGTH) 
+			if (SP >= BASE_LENGTH - 1) 
 			{
 				isQuit = true;
 				return;
@@ -1077,7 +1078,7 @@ namespace n_VM
 		
 		private static void 中断返回() 
 		{
-			if (SP >= BASE_LENGTH) 
+			if (SP >= BASE_LENGTH - 1) 
 			{
 				isQuit = true;
 				EA = true;
@@ -1616,9 +1617,10 @@ namespace n_VM
 		}
 
 		private static void 除_fix_fix_fix() {
+			long R = A % B;
 			A /= B;
 			A *= 1024;
-			A += (A % B) * 1024 / B;
+			A += R * 1024 / B;
 			A &= 0xFFFFFFFF;
 			读系统量_sint32();
 		}

@@ -3,10 +3,6 @@ using System.Drawing;
 using n_MyObject;
 using n_MainSystemData;
 using n_HardModule;
-using n_OSObject;
-using n_ModuleRelease;
-using n_LGO;
-using n_StatementSegment;
 using n_OS;
 
 using n_Head;

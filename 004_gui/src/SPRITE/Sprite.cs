@@ -2,14 +2,11 @@ using System;
 using System.Drawing;
 using System.IO;
 using n_SOblect;
-using n_PublicVar;
-using n_A;
 using n_HardModule;
 using n_OS;
 using n_SimPanel;
 using n_SG;
 using n_RA;
-using n_GV;
 
 namespace n_Sprite
 {
@@ -59,7 +56,7 @@ namespace n_Sprite
 
         public static void SpriteInit()
         {
-            temp = new Bitmap(OS.SystemRoot + "game\\a1.png");
+            temp = new Bitmap(OS.SystemRoot + "game" + OS.PATH_S + "a1.png");
         }
 
 

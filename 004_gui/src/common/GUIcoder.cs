@@ -1,10 +1,6 @@
 namespace n_GUIcoder
 {
-    using n_App;
-    using n_AppIns;
-    using n_BlockIndex;
     using n_CondiEndIns;
-    using n_Convert;
     using n_Debug;
     using n_ElseIns;
     using n_EventIns;
@@ -13,7 +9,6 @@ namespace n_GUIcoder
     using n_GroupList;
     using n_GVar;
     using n_IfElseIns;
-    using n_LocalVar;
     using n_LoopIns;
     using n_MyFileObject;
     using n_MyIns;

@@ -6,17 +6,11 @@ using n_GUIset;
 using n_Language;
 using n_MyObject;
 using n_MainSystemData;
-using n_OSProcess;
-using n_SimpleFormFileSystem;
-using n_Database;
-using n_Recycler;
-using n_Share;
 using n_MyIns;
 using n_CondiEndIns;
 using n_EXP;
 using n_Shape;
 using n_IfElseIns;
-using n_PictureBoox;
 
 namespace n_ExtIns
 {

@@ -3,14 +3,9 @@ namespace n_GUIcoder {
 	using n_Debug;
 	using n_MyObject;
 	using n_MyObjectList;
-	using n_DebugObjectTree;
-	using n_DebugObject;
 	using n_HardModule;
 	using n_UIModule;
 	using n_FlashForm;
-	using n_WireLinkCore;
-	using n_Wire;
-	using n_Port;
 	using System;
 	using System.Reflection;
 	using System.Windows.Forms;
@@ -49,7 +44,7 @@ namespace n_GUIcoder {
 				else {
 					string PortName = Module.PORTList[portIndex].Name;
 
-					if(Module.PORTList[portIndex].FuncName == "INTERFACE") {
+					if(Module.PORTList[portIndex].FuncName == ",INTERFACE,") {
 						c += "\t" + Module.Name + "." + PortName + 
 						" = " + Module.PORTList[portIndex].TargetModule.Name + ";\n";
 						continue;

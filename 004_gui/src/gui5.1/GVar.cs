@@ -1,4 +1,3 @@
-using n_ConstParameter;
 //*************************************Flange++语言**************************************
 namespace n_GVar
 {
@@ -19,7 +18,6 @@ namespace n_GVar
     using n_MyObject;
     using n_Debug;
     using n_VarList;
-    using n_UIcoder;
     using n_UserModule;
 
 

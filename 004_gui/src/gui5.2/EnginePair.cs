@@ -12,18 +12,12 @@ namespace n_EnginePair
     using n_GUIset;
     using n_DescriptionForm;
     using n_MesPanel;
-    using n_ItemMenu;
     using n_Debug;
     using n_MyIns;
-    using n_Ins1;
     using n_Shape;
     using n_Language;
-    using n_ConstParameter;
-    using n_UIcoder;
-    using n_InsLib;
     using n_MyFileObject;
     using n_MainSystemData;
-    using n_UartForm;
     using n_MyObjectList;
     using n_MyObject;
 

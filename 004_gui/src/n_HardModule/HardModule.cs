@@ -11,19 +11,11 @@ using System.Security.Cryptography;
 using System.Windows.Forms;
 using System.Globalization;
 
-using HIDReport = n_HID.HIDReport;
-using HidPro = n_HID.HidPro;
-using HID_DEVINFO = n_HID.HID_DEVINFO;
-using mySimPanel = n_SimBox.SimPanel;
-using HID_INDEX = n_HardModuleType.HID_INDEX;
 
 using Debug = n_Debug.Debug;
 using SG = n_SG.SG;
 using n_UserModule;
 using n_SimulateObj;
-using n_ZFSerial;
-using n_SimBox;
-using n_PaintObj;
 
 
 using n_MainSystemData;
@@ -33,14 +25,9 @@ using n_RA;
 using n_GroupList;
 using n_MyObjectList;
 using n_GUIset;
-using n_GroupInterface;
-using n_VirtualPanel;
-using n_InterfaceInstance;
 using n_MyFileObjectPanel;
-using n_VersionConfig;
 
 using MyFileObject = n_MyFileObject.MyFileObject;
-using n_CmdPanel;
 using n_FlashForm;
 
 namespace n_HardModule

@@ -8,7 +8,6 @@ using n_GUIset;
 using n_MainSystemData;
 using n_OS;
 using n_Language;
-using n_GeneralPurposedSearchAlgorithmOutPut;
 
 namespace n_ModuleLibDecoder
 {

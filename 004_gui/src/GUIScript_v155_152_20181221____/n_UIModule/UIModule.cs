@@ -1,11 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using G;
 using n_GUIset;
-using n_ImageManage;
-using n_ExpressionElement;
-using n_Port;
 using n_OS;
 using n_SG;
 using n_SG_MyControl;
@@ -24,8 +20,6 @@ using n_MyObject;
 using n_SG_MyWaveBox;
 using n_SG_MyBitmapBox;
 using n_MyFileObjectPanel;
-using n_SocketServer;
-using n_KeyBoardPic;
 
 using n_SG_MySerialPort;
 using n_SG_MyClock;
@@ -34,7 +28,6 @@ using n_SG_MyBle20;
 using n_SG_MyBle40;
 
 using n_SG_MyTelephone;
-using n_MIDIMaker;
 using n_SG_MyVHTest;
 using n_SG_MyOpenCV;
 using n_SG_MyCamera;

@@ -33,8 +33,8 @@ namespace n_GUIcoder {
                                     AVRdude.BoardType = text;
                                 }
                             }
-                            HardModule module = (HardModule)obj3;
-                            if(module.ModuleImageList.EndsWith(",w.png")) {
+                            MyFileObject module = (MyFileObject)obj3;
+                            if(module.ModuleImageList.EndsWith(",aw.jpg")) {
                                 string[] strArray2 = module.ModuleImageList.Split(new char[] { ',' });
                                 string fileName = module.BasePath + strArray2[strArray2.Length - 1];
                                 AVRdude.myAVRdudeSetForm.SetWarningImage(fileName);

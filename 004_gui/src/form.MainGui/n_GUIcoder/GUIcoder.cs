@@ -440,7 +440,7 @@ namespace n_GUIcoder
                 switch (cConfig[i][0])
                 {
                     case "[组件文件]":
-                        string MacroFilePath = FilePath.Remove(FilePath.LastIndexOf("\\") + 1);
+                        string MacroFilePath = FilePath.Remove(FilePath.LastIndexOfAny(new char[] { '\\', OS.PATH_SC }) + 1);
                         cModule = new HardModule(MacroFilePath + cConfig[i][1]);
                         break;
                     case "[公共引用]":
@@ -766,7 +766,7 @@ namespace n_GUIcoder
             }
 
             Port Port1 = cModule.GetPort(cConfig[2]);
-            if (Port1.FuncName == "INTERFACE")
+            if (Port1.FuncName == ",INTERFACE,")
             {
                 Port1.TargetModule = (HardModule)myModuleList.GetModuleFromName(cConfig[4]);
             }

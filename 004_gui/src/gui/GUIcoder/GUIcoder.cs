@@ -8,7 +8,6 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Drawing;
 using n_HardModule;
 using n_ImagePanel;
-using n_LineList;
 using n_UserModule;
 using n_UIModule;
 using n_MyObject;
@@ -16,15 +15,11 @@ using n_MyObjectList;
 using n_MyIns;
 using n_EventIns;
 using n_MidPortList;
-using n_InPortList;
-using n_HardCode;
 using n_Debug;
 using n_GUIset;
-using n_MyFold;
 using n_GroupList;
 using n_SimPanel;
 using n_UserFunctionIns;
-using n_MyComponent;
 using c_MyObjectSet;
 
 namespace n_GUIcoder
@@ -405,13 +400,6 @@ namespace n_GUIcoder
         }
 
 
-        enum OS_Type
-        {
-            Normal,
-            SMOS,
-        }
-
-        public static bool SaveProgram = true;
         public static string VarToText(ImagePanel GPanel)
         {
             G.FlashBox.isShowMes = false;

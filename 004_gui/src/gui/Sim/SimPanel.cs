@@ -132,10 +132,10 @@ namespace n_SimPanel
 			PathPenClear.StartCap=LineCap.Round;
 			PathPenClear.EndCap=LineCap.Round;
 
-			myImage0 = Image.FromFile(n_OS.OS.SystemRoot+"game\\back0.png");
-			myImage1 = Image.FromFile(n_OS.OS.SystemRoot+"game\\back1.png");
-			myImage2 = Image.FromFile(n_OS.OS.SystemRoot+"game\\back2.png");
-			myImage3 = Image.FromFile(n_OS.OS.SystemRoot+"game\\back3.png");
+			myImage0 = Image.FromFile(n_OS.OS.SystemRoot+"game"+n_OS.OS.PATH_S+"back0.png");
+			myImage1 = Image.FromFile(n_OS.OS.SystemRoot+"game"+n_OS.OS.PATH_S+"back1.png");
+			myImage2 = Image.FromFile(n_OS.OS.SystemRoot+"game"+n_OS.OS.PATH_S+"back2.png");
+			myImage3 = Image.FromFile(n_OS.OS.SystemRoot+"game"+n_OS.OS.PATH_S+"back3.png");
 			myTextureBrush = new TextureBrush(myImage0);
 			
 			StartCoverColor=Color.FromArgb(150,0,0,0);

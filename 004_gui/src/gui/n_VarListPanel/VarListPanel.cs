@@ -8,7 +8,7 @@ using n_Language;
 using n_OS;
 using n_GNote;
 using n_GVar;
-using G;
+using static G;
 
 namespace n_VarListPanel
 {

@@ -5,7 +5,6 @@ using System.IO;
 using System.IO.Ports;
 using System.Threading;
 
-using n_SystemInfo;
 using n_Decode;
 using n_ET;
 using n_Compiler;

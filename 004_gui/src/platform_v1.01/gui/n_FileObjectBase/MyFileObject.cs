@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 
 using n_MyObject;
-using n_MyMenu;
 
 namespace n_MyFileObject
 {

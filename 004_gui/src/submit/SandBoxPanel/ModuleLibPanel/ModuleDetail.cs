@@ -263,7 +263,7 @@ namespace n_ModuleLibPanel
 			if(!(LastMouseOnObject==mo))//改变显示图片
 			{
 				LastMouseOnObject = mo;
-				string IList = ((n_HardModule.HardModule)mo).ModuleImageList;
+				string IList = ((n_MyFileObject.MyFileObject)mo).ModuleImageList;
 				ModuleImageList = null;
 				if(IList!="")
 				{
@@ -271,7 +271,7 @@ namespace n_ModuleLibPanel
 					ModuleImageList = new Image[sl.Length];
 					for(int i=0;i<sl.Length;i++)
 					{
-						ModuleImageList[i] = Image.FromFile(((n_HardModule.HardModule)mo).BasePath + sl[i]);
+						ModuleImageList[i] = Image.FromFile(((n_MyFileObject.MyFileObject)mo).BasePath + sl[i]);
 					}
 				}
 			}//end if -------------------------------

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using n_Debug;
-using n_OneObject;
 using n_MyObject;
 using n_GNote;
 using n_GroupPanel;

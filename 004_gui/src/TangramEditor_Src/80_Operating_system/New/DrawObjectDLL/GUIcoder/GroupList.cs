@@ -4,7 +4,6 @@ using n_Debug;
 using n_MyObject;
 using n_ImagePanel;
 using n_GroupPanel;
-using n_OneObject;
 using n_GNote;
 using n_GUIcoder;
 using n_GUIset;

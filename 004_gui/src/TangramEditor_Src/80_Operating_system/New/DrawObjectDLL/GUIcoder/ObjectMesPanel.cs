@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using n_GUIset;
 using n_MyObject;
-using n_OneObject;
 using n_Language;
 using n_MainSystemData;
 using System.Drawing.Drawing2D;
