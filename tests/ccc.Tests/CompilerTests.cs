@@ -124,4 +124,75 @@ public class CompilerTests
 		Assert.Null(r);
 		Assert.Contains("VMX", ET.Show());
 	}
+
+	static void CompilesFor(string cpu, string text)
+	{
+		string[] r = Compiler.Compile(Write("#setcpu " + cpu + "\n" + text), 0);
+		Assert.False(ET.isErrors(), cpu + ": " + ET.Show());
+		Assert.Single(r);
+	}
+
+	// 图形界面生成的程序: 登记任务用函数和标号的地址 (#addr)
+	[Theory]
+	[InlineData("VM")]
+	[InlineData("MEGA328")]
+	[InlineData("MCS51")]
+	public void FunctionAndLabelAddress(string cpu)
+	{
+		string t = cpu == "VM" ? "uint24" : "uint16";
+		CompilesFor(cpu, t + " job;\nvoid on()\n{\n}\nvoid main()\n{\n\tjob = #addr on;\n\tjob = #addr dispatch;\n\tdispatch:\n\tforever {\n\t}\n}\n");
+	}
+
+	// 整型变量的位分量: 事件标志 flag.0(bit)
+	[Theory]
+	[InlineData("VM")]
+	[InlineData("MEGA328")]
+	[InlineData("MCS51")]
+	public void BitComponentReadAndWrite(string cpu)
+	{
+		CompilesFor(cpu, "uint8 flag;\nvoid main()\n{\n\tif( flag.3(bit) == 1 ) {\n\t\tflag.3(bit) = 0;\n\t}\n}\n");
+	}
+
+	// 数组下标, 结构体成员, 引用成员 (-> 连接和经引用写入) 经过芯片系统单元 base 的读写接口
+	[Theory]
+	[InlineData("VM")]
+	[InlineData("MEGA328")]
+	[InlineData("MCS51")]
+	public void ArrayStructAndReferenceMembers(string cpu)
+	{
+		CompilesFor(cpu,
+			"struct TCB\n{\n\t->uint8 e;\n\tuint8 k;\n}\n[struct TCB*4] tcb;\n[int16*4] w;\nuint8 n;\nuint8 x;\n" +
+			"void main()\n{\n\tw[n] = -300;\n\ttcb[n].k = 9;\n\ttcb[n].e -> x;\n\ttcb[n].e = 200;\n\tx = tcb[n].k + 1;\n}\n");
+	}
+
+	// 连接到另一个常量的常量取那个常量的值 (生成的程序: 模块.driver.ID = 模块_simsurport_ID;)
+	[Fact]
+	public void ConstantLinkTakesTheLinkedValue()
+	{
+		string[] r = Compiler.Compile(Write("#setcpu VM\nunit M\n{\n\tpublic unit driver\n\t{\n\t\tpublic const uint8 ID = 5;\n\t}\n\tpublic uint8 v;\n\tpublic void f()\n\t{\n\t\tv = driver.ID;\n\t}\n}\n" +
+			"const uint8 M_ID = 72;\nM.driver.ID = M_ID;\nvoid main()\n{\n\tM.f();\n}\n"), 0);
+		Assert.False(ET.isErrors(), ET.Show());
+		Assert.Contains("立即数_A_uint8 72", r[0]);
+	}
+
+	// 32位整数 (图形界面的数值变量是 int32): 运算, 比较, 转换, 函数的形参和返回值
+	[Theory]
+	[InlineData("MEGA328")]
+	[InlineData("MCS51")]
+	public void Int32Arithmetic(string cpu)
+	{
+		CompilesFor(cpu, "int32 a;\nint32 b;\nuint32 u;\nint8 s;\nbool ok;\nint32 f( int32 x )\n{\n\treturn x * 3;\n}\n" +
+			"void main()\n{\n\ta = -100000;\n\ts = -5;\n\tb = f( a ) / 7 % s - -a;\n\tu = 100000;\n\tu = u << 4 >> 1;\n\tok = a < b && (int16)b != 0;\n}\n");
+	}
+
+	// 程序存储器中的字符串和常量数组: 经芯片系统单元 CODE 的读接口
+	[Theory]
+	[InlineData("VM")]
+	[InlineData("MEGA328")]
+	[InlineData("MCS51")]
+	public void StringsInCode(string cpu)
+	{
+		CompilesFor(cpu, "[#.code uint16*3] t = [ 5, 300, 7 ];\nuint8 x;\nuint8 f( [#.code uint8*?] p )\n{\n\treturn p[1];\n}\n" +
+			"void main()\n{\n\tx = f( \"AB\" );\n\tif( t[x] == 300 ) {\n\t\tx = 0;\n\t}\n}\n");
+	}
 }

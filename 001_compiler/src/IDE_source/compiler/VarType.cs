@@ -108,8 +108,14 @@ namespace n_VarType
 		{
 			return SysRefer + Type;
 		}
+		/// <summary>
+		/// 引用/指针 V-> T 读出的值是对 T 的系统引用 &T
+		/// </summary>
 		public static string SwitchToSysRefer(string Type)
 		{
+			if(isRefer(Type) || isPointer(Type)) {
+				return AddSysRefer(Tail(Type));
+			}
 			return isSysRefer(Type) ? Type : AddSysRefer(Type);
 		}
 		/// <summary>
@@ -201,17 +207,18 @@ namespace n_VarType
 		{
 			return GetStoreType(Type);
 		}
+		//连接到同一虚拟数据的存储区相同 (如 #.base 连接到 #.I0.base)
 		public static bool StoreTypeisSame(string Type1, string Type2)
 		{
-			return Type1 == Type2;
+			return Type1 == Type2 || VdataList.GetIndex(Type1) != -1 && VdataList.GetIndex(Type1) == VdataList.GetIndex(Type2);
 		}
 		public static bool StoreTypeisVcode(string Type)
 		{
-			return GetStoreType(Type) == VCode;
+			return StoreTypeisSame(GetStoreType(Type), VCode);
 		}
 		public static bool StoreTypeisVbase(string Type)
 		{
-			return GetStoreType(Type) == VBase;
+			return StoreTypeisSame(GetStoreType(Type), VBase);
 		}
 		
 		/// <summary>

@@ -72,6 +72,10 @@ namespace n_ATMEGA_Assembler {
 					else if( isName( Oper[j] ) && GetRegister( Oper[j] ) == -1 && !isPointer( Oper[j].ToUpper() ) ) {
 						Oper[j] = "_" + Index + "@" + Oper[j] + "#_";
 					}
+					//lo8(标号) hi8(标号): 标号字地址的低/高字节 (函数地址)
+					else if( ( Oper[j].StartsWith( "lo8(" ) || Oper[j].StartsWith( "hi8(" ) ) && Oper[j].EndsWith( ")" ) && isName( Oper[j].Substring( 4, Oper[j].Length - 5 ) ) ) {
+						Oper[j] = Oper[j].Remove( 4 ) + "_" + Index + "@" + Oper[j].Substring( 4, Oper[j].Length - 5 ) + "#_)";
+					}
 				}
 				if( Mnemonic == ".equ" ) {
 					//.equ 名称 = 值
@@ -264,6 +268,10 @@ namespace n_ATMEGA_Assembler {
 
 		//解析常数: 十进制, 0x十六进制, $十六进制, 0b二进制, 负数
 		static long? GetNumber( string Text ) {
+			if( ( Text.StartsWith( "lo8(" ) || Text.StartsWith( "hi8(" ) ) && Text.EndsWith( ")" ) ) {
+				long? Word = GetNumber( Text.Substring( 4, Text.Length - 5 ) );
+				return Word == null ? null : ( Text[0] == 'l' ? Word & 0xFF : ( Word >> 8 ) & 0xFF );
+			}
 			bool Neg = Text.StartsWith( "-" );
 			if( Neg ) {
 				Text = Text.Remove( 0, 1 );

@@ -125,7 +125,11 @@ namespace n_Decode
                     }
                     if (Cut.Length == 2)
                     {
-                        Value = long.Parse(Cut[1]);
+                        if (!long.TryParse(Cut[1], out Value))
+                        {
+                            ET.WriteLineError(0, i, "<Decode> 无效的操作数: " + Lines[i]);
+                            continue;
+                        }
                         if (isLineOperand(Cut[0]))
                         {
                             if (Value < 0 || Value > Lines.Length)
