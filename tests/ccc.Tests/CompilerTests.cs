@@ -195,4 +195,43 @@ public class CompilerTests
 		CompilesFor(cpu, "[#.code uint16*3] t = [ 5, 300, 7 ];\nuint8 x;\nuint8 f( [#.code uint8*?] p )\n{\n\treturn p[1];\n}\n" +
 			"void main()\n{\n\tx = f( \"AB\" );\n\tif( t[x] == 300 ) {\n\t\tx = 0;\n\t}\n}\n");
 	}
+	// 小数 fix (数值*1024, 图形界面的"小数"变量): 运算, 比较, 函数的形参和返回值; 乘除用运行库
+	[Theory]
+	[InlineData("MEGA328")]
+	[InlineData("MCS51")]
+	public void FixArithmetic(string cpu)
+	{
+		CompilesFor(cpu, "fix a;\nfix b;\nbool ok;\nfix f( fix x, fix y )\n{\n\treturn x * y;\n}\n" +
+			"void main()\n{\n\ta = f( a, b ) / b + a - b % a;\n\tok = a <= b || a != b;\n}\n");
+		string asm = string.Join("\n", Compiler.ASMList);
+		Assert.Contains("sys_fmul", asm);
+		Assert.Contains("sys_fdiv", asm);
+	}
+
+	// 有符号 8/16 位的除法和求余: 扩展为 32 位的有符号除法
+	[Theory]
+	[InlineData("MEGA328")]
+	[InlineData("MCS51")]
+	public void SignedSmallDivision(string cpu)
+	{
+		CompilesFor(cpu, "int8 a;\nint8 b;\nint16 c;\nint16 d;\nvoid main()\n{\n\ta = a / b % b;\n\tc = c / d % d;\n}\n");
+		Assert.Contains("sys_sdiv32", string.Join("\n", Compiler.ASMList));
+	}
+
+	// bit 的位运算, 16/32 位无符号数按变量移位
+	[Theory]
+	[InlineData("MEGA328")]
+	[InlineData("MCS51")]
+	public void BitOperatorsAndShifts(string cpu)
+	{
+		CompilesFor(cpu, "bit k;\nbit m;\nuint16 w;\nuint32 x;\nuint8 n;\nvoid main()\n{\n\tk = ~m & k | m ^ k;\n\tw = w << n >> w;\n\tx = x << x >> x;\n}\n");
+	}
+	// 超出 int32 范围的常量: 可赋给 uint32, 赋给 int32 时报错 (不崩溃)
+	[Fact]
+	public void ConstantAboveInt32Range()
+	{
+		CompilesFor("VM", "uint32 x;\nvoid main()\n{\n\tx = 0x89ABCDEF;\n}\n");
+		Assert.Null(Compiler.Compile(Write("#setcpu VM\nint32 y;\nvoid main()\n{\n\ty = 4000000000;\n}\n"), 0));
+		Assert.Contains("第5行", ET.Show());
+	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using n_FindForm;
 using n_WorkForm;
-using n_TTextBox;
 using n_CompileMessageForm;
 using n_SetEditorForm;
 using n_VisualForm;
@@ -11,7 +10,6 @@ using n_USBASP;
 using n_ctext;
 using n_UnitTreeView;
 using n_Drawer;
-using n_common;
 using n_ErrorListBox;
 using n_OutputBox;
 
@@ -118,7 +116,7 @@ namespace App
 		public static void OpenFileAsType(string FileName)
 		{
 			if(FileName.EndsWith(".exe") ||
-			   FileName.EndsWith("."+"exe".ToLower()))
+			   FileName.EndsWith("."+"exe".ToUpper()))
 			{
 				System.Diagnostics.ProcessStartInfo processInfo =
 					new System.Diagnostics.ProcessStartInfo();
@@ -128,7 +126,7 @@ namespace App
 			}
 			else
 			if(FileName.EndsWith(".hex") ||
-			   FileName.EndsWith("."+"hex".ToLower()))
+			   FileName.EndsWith("."+"hex".ToUpper()))
 			{
 				ISPBox.LoadHexFile(FileName);
 				ISPBox.Run();
@@ -163,7 +161,7 @@ namespace App
 			if(defaultL)
 				ErrorListBox.ShowError(n_ET.ET.Show().Split('\n'));
 			else
-				ErrorListBox.ShowError(n_PyET.ErrorTable.Show().Split('\n'));
+				ErrorListBox.ShowError(n_PyET.ET.Show().Split('\n'));
 		}
 		static void HiddError()
 		{

@@ -53,7 +53,8 @@ namespace n_VarType
 				return false;
 			}
 			foreach(string t in Type.Split(',')) {
-				if(BaseList.IndexOf(" " + t + " ") == -1) {
+				//常量的类型列表中可有超出32位的 uint64/int64 (赋给32位以内的变量时报错)
+				if(BaseList.IndexOf(" " + t + " ") == -1 && !(Type.IndexOf(',') != -1 && t.EndsWith("int64"))) {
 					return false;
 				}
 			}

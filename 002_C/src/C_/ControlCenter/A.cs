@@ -1,9 +1,11 @@
+global using A = global::AppContext;
 using System;
 using n_EMesForm;
 using n_VexLoaderForm;
 
 //控制中心用到的程序全局对象: 是否图形界面, 提示框, 显示数值警告框, vex下载框
-public static class A
+//与文本编辑器的 AppContext 是同一个类 (文本编辑器的部分在 005_CC32pypbIDE/src/UI/AppContext.cs)
+public static partial class AppContext
 {
     public static bool isGForm = true;
 

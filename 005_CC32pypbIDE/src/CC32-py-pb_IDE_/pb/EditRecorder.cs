@@ -1,6 +1,6 @@
 using System;
 using n_ctext;
-using AppContext;
+using static AppContext;
 using n_TextLinker;
 
 public class EditRecorder

@@ -10,7 +10,7 @@ namespace n_MainSystemData
 	/// <summary>
 	/// 软件的系统设置, 保存在 Resource\SystemData.txt, 每行: 名称 值
 	/// </summary>
-	public static class SystemData
+	public static partial class SystemData
 	{
 		public static bool isChanged;
 

@@ -10,7 +10,7 @@ namespace n_CCode
 	/// <summary>
 	/// 当前打开的程序文件: 文件开头是用户的文本程序, 后面是图形界面的配置信息
 	/// </summary>
-	public class CCode
+	public partial class CCode
 	{
 		public string FilePath;		//文件所在目录, 以路径分隔符结尾
 		public string FileName;		//文件名称, 不含扩展名
@@ -29,6 +29,10 @@ namespace n_CCode
 			UserText = "";
 			GUIText = null;
 			if (!VIO.FileExists(vPathAndName)) {
+				return;
+			}
+			if (!A.isGForm) {
+				UserText = VIO.OpenTextFile(vPathAndName).Replace("\r", "");
 				return;
 			}
 			string UText = "";
@@ -57,10 +61,13 @@ namespace n_CCode
 				SetPath(sf.FileName);
 				isStartFile = false;
 			}
-			VIO.SaveTextFile(PathAndName, UserText + GUIcoder.VarToText(G.CGPanel));
+			VIO.SaveTextFile(PathAndName, A.isGForm? UserText + GUIcoder.VarToText(G.CGPanel): UserText);
 			isChanged = false;
+			OnSaved();
 			return true;
 		}
+		//保存之后 (文本编辑器的部分通知标签页)
+		partial void OnSaved();
 
 		//保存仿真用的临时程序文件
 		public void SaveSim(string Source)

@@ -202,7 +202,7 @@ namespace n_FileTabPage
 
 	public void SetCurrent()
 	{
-		GlobalState.ccode=this.ccode;
+		G.ccode=this.ccode;
 		App.Program.ctext=this.ctext;
 		if (ctext!=null)
 		{
@@ -503,7 +503,7 @@ namespace n_FileTabPage
 				s3=s3.Remove(0,1);
 				s3=s3.Remove(s3.Length-1);
 
-				fileName=GlobalState.ccode.FilePath+s3;
+				fileName=G.ccode.FilePath+s3;
 				}
 			else if (s3.StartsWith("<") && s3.EndsWith(">"))
 				{

@@ -1,0 +1,44 @@
+using System;
+using System.Windows.Forms;
+using System.Drawing;
+using n_OutputBox;
+
+namespace n_CompileMessageForm
+{
+	//编译信息窗口: 在单独的窗口里显示最近一次编译的输出信息和错误
+	public class CompileMessageForm : Form
+	{
+		RichTextBox MesText;
+		
+		public CompileMessageForm()
+		{
+			this.Text="编译信息";
+			this.ClientSize=new Size(500,300);
+			this.StartPosition=FormStartPosition.CenterScreen;
+			this.ShowInTaskbar=false;
+			
+			MesText=new RichTextBox();
+			MesText.Dock=DockStyle.Fill;
+			MesText.ReadOnly=true;
+			MesText.BackColor=Color.White;
+			this.Controls.Add(MesText);
+			
+			this.FormClosing+=delegate(object sender,FormClosingEventArgs e) {
+				if(e.CloseReason==CloseReason.UserClosing) {
+					e.Cancel=true;
+					this.Hide();
+				}
+			};
+		}
+		
+		public void Run()
+		{
+			string s=OutputBox.OText.Text;
+			if(n_ET.ET.isErrors())
+				s+="\n"+n_ET.ET.Show();
+			MesText.Text=s;
+			this.Show();
+			this.Activate();
+		}
+	}
+}
