@@ -236,6 +236,19 @@ public class WorkFormTests : IClassFixture<IDE>
 	}
 
 	[Fact]
+	public void CompilingAPythonFileKeepsItsListingAndLeavesNoOldTarget()
+	{
+		Open("m.c", Loop);
+		UI(() => Program.MainForm.Compile());
+		Assert.NotNull(n_TargetFile.TargetFile.GetTargetFilePath());
+		Open("m.py", "x = 1\nwhile x < 3:\n    x = x + 1\n");
+		UI(() => Program.MainForm.Compile());
+		Assert.False(n_PyET.ET.isErrors());
+		Assert.Contains("STORE_FAST", n_ControlCenter.n_CThread.CThread.PyList);
+		Assert.Null(n_TargetFile.TargetFile.GetTargetFilePath());
+	}
+
+	[Fact]
 	public void SimulateRunsTheVMAndPressingAgainStops()
 	{
 		Open("k.c", Loop);

@@ -36,6 +36,8 @@ namespace n_CompileMessageForm
 			string s=OutputBox.OText.Text;
 			if(n_ET.ET.isErrors())
 				s+="\n"+n_ET.ET.Show();
+			if(!n_ControlCenter.n_CThread.CThread.DefaultL && n_ControlCenter.n_CThread.CThread.PyList!=null)
+				s+="\n"+n_ControlCenter.n_CThread.CThread.PyList;
 			MesText.Text=s;
 			this.Show();
 			this.Activate();

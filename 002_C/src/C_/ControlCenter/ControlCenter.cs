@@ -335,7 +335,7 @@ namespace n_ControlCenter{
                 if (G.DebugMode) CancelDebug();
             }
             else {
-                if(SetSimMode) {
+                if(SetSimMode && CThread.DefaultL) {
                     if(linkboySim) {
                         G.CGPanel.myModuleList.ResetSim();
                         if(G.ccode.ExistPython()) {

@@ -109,6 +109,8 @@ namespace n_ControlCenter.n_CThread{
         }
     
         static public bool DefaultL = true;
+        //python程序的编译结果 (没有可下载的目标文件)
+        static public string PyList;
 
         //      编译
         static public void Compile(bool HEXFile) {
@@ -119,6 +121,8 @@ namespace n_ControlCenter.n_CThread{
             if(!DefaultL) {
                 string list;
                 list = n_PyCompiler.Compiler.Compile(pathAndName);
+                PyList = list;
+                TargetFile.TargetFileList = null;
                 if(n_PyET.ET.isErrors()) {
                     Command = SHOW_PY_ERROR;
                 }
