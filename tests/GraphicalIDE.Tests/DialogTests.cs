@@ -10,14 +10,24 @@ using Xunit;
 // The dialogs of the graphical IDE: what their Run returns for what the user sets.
 public class DialogTests
 {
+	public DialogTests()
+	{
+		DocumentTests.NewCanvas();
+	}
+
 	// shows the dialog through its Run, sets its controls once shown, then presses OK (or Cancel)
 	static T Drive<T>(Form f, Action<Func<string, Control>> set, Func<T> run, bool ok = true)
 	{
-		DocumentTests.NewCanvas();
-		f.Shown += (s, e) => {
-			set(name => f.Controls.Find(name, true)[0]);
-			((Button)(ok? f.AcceptButton: f.CancelButton)).PerformClick();
+		EventHandler shown = null;
+		shown = (s, e) => {
+			if (!f.Visible) return;
+			f.VisibleChanged -= shown;
+			f.BeginInvoke((Action)(() => {
+				set(name => f.Controls.Find(name, true)[0]);
+				((Button)(ok? f.AcceptButton: f.CancelButton)).PerformClick();
+			}));
 		};
+		f.VisibleChanged += shown;
 		return run();
 	}
 
@@ -46,7 +56,7 @@ public class DialogTests
 	[Fact]
 	public void ExpressionEditorOffersCanvasVariablesAndConstants()
 	{
-		ImagePanel p = DocumentTests.NewCanvas();
+		ImagePanel p = G.CGPanel;
 		GVar v = (GVar)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(GVar));
 		v.Name = "V1";
 		v.VarType = "int32";
@@ -109,7 +119,6 @@ public class DialogTests
 	[Fact]
 	public void MemoryChoiceDefaultsFirst()
 	{
-		DocumentTests.NewCanvas();
 		var f = new n_extendEXPForm.extendEXPForm();
 		Assert.Equal("@VAR 默认", Drive(f, c => ((ListBox)c("listBoxItem")).SelectedIndex = 0, () => f.Run("?memory")));
 	}

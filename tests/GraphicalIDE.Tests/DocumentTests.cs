@@ -73,10 +73,11 @@ public class DocumentTests
 		return e;
 	}
 
-	// a canvas with a note, variables, every kind of block and their links
+	// a canvas with the example's board, LED and key wired together, a note, variables, every kind of block and their links
 	static ImagePanel Sample()
 	{
 		ImagePanel p = NewCanvas();
+		GUIcoder.TextToVar(p, p.myModuleList, p.myMidPortList, File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "example/指示灯和按键.linkboy"));
 		p.voffset = 3;
 		p.OSPath = "system\\os\\os.txt";
 		p.UserMes = "第一行\n第 二 行";
@@ -142,6 +143,7 @@ public class DocumentTests
 	{
 		string text = GUIcoder.VarToText(Sample());
 		Assert.Contains("//[IfIns],", text);
+		Assert.Contains("//[链接] 指示灯 PIN ->#0 控制器 D13,", text);
 		Assert.Contains("//[描述],", text);
 
 		SimPanel.BackImgFile = null;
@@ -160,6 +162,19 @@ public class DocumentTests
 		Assert.IsType<WaitIns>(pasted);
 		Assert.NotEqual("WT1", pasted.Name);
 		Assert.True(pasted.isSelect);
+	}
+
+	[Fact]
+	public void MissingModuleFileIsSkippedAndTheRestOpens()
+	{
+		ImagePanel p = NewCanvas();
+		typeof(GUIcoder).Assembly.GetType("n_GUIcoder.VersionSwitch").GetMethod("Init").Invoke(null, null);
+		n_Debug.Warning.ErrorLoadMessage = null;
+		string text = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "example/指示灯和按键.linkboy");
+		GUIcoder.TextToVar(p, p.myModuleList, p.myMidPortList, text.Replace("module/LED/Pack.B", "module/NONE/Pack.B").Replace("//[名称] 指示灯,\n", "//[名称] 指示灯,\n//[参数] 亮度 = 5,\n"));
+		Assert.Null(p.myModuleList.GetModuleFromName("指示灯"));
+		Assert.NotNull(p.myModuleList.GetModuleFromName("按钮"));
+		Assert.NotNull(n_Debug.Warning.ErrorLoadMessage);
 	}
 
 	[Fact]

@@ -85,13 +85,14 @@ public class VMTests
 	[Fact]
 	public void CompareAndBranch()
 	{
-		Run("int32 n;\nint32 big;\nint32 small;\n" +
+		Run("int32 n;\nint32 big;\nint32 small;\nconst int32 M = -5;\n" +
 			"void main()\n{\n\tn = -3;\n\tbig = 0;\n\tsmall = 0;\n" +
 			"\twhile( n < 10 ) {\n\t\tn += 1;\n" +
 			"\t\tif( n > 6 ) {\n\t\t\tbig += 1;\n\t\t}\n\t\telse {\n\t\t\tsmall += 1;\n\t\t}\n" +
-			"\t\tif( n >= 8 && n != 9 ) {\n\t\t\tbreak;\n\t\t}\n\t}\n}\n");
+			"\t\tif( n >= 8 && n != 9 ) {\n\t\t\tbreak;\n\t\t}\n\t}\n" +
+			"\tif( n > M ) {\n\t\tbig += 100;\n\t}\n}\n");
 		Assert.Equal(8, Static("n"));
-		Assert.Equal(2, Static("big"));
+		Assert.Equal(102, Static("big"));
 		Assert.Equal(9, Static("small"));
 	}
 
@@ -139,12 +140,14 @@ public class VMTests
 		board[0x10002] = 6;
 		Interface.ModuleWrite = (a, v) => board[a] = v;
 		Interface.ModuleRead = a => board[a];
+		G.CGPanel = null;	// the text IDE has no canvas
 		try {
 			Run(prog);
 		}
 		finally {
 			Interface.ModuleWrite = null;
 			Interface.ModuleRead = null;
+			G.CGPanel = saved;
 		}
 		Assert.Equal(1, board[13]);
 		Assert.Equal(7, board[0x010003]);

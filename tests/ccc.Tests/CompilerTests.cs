@@ -234,4 +234,16 @@ public class CompilerTests
 		Assert.Null(Compiler.Compile(Write("#setcpu VM\nint32 y;\nvoid main()\n{\n\ty = 4000000000;\n}\n"), 0));
 		Assert.Contains("第5行", ET.Show());
 	}
+
+	// 小数 fix: 常量和小数常数的存储值为数值*1024 (四舍五入, 负数为32位补码); 整型常量不能取小数
+	[Fact]
+	public void FixConstantsAndLiterals()
+	{
+		string[] r = Compiler.Compile(Write("#setcpu VM\nconst fix K = -1.5 * 2;\nfix a;\nvoid main()\n{\n\ta = K * 0.7;\n}\n"), 0);
+		Assert.False(ET.isErrors(), ET.Show());
+		Assert.Contains("立即数_A_sint32 4294964224", r[0]);
+		Assert.Contains("立即数_B_sint32 717", r[0]);
+		Assert.Null(Compiler.Compile(Write("#setcpu VM\nconst int32 N = 1.5;\nint32 n;\nvoid main()\n{\n\tn = N;\n}\n"), 0));
+		Assert.Contains("第2行", ET.Show());
+	}
 }

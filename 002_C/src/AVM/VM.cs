@@ -1160,6 +1160,7 @@ namespace n_VM
 			}
 			DoubleWord = true;
 			A = BValue;
+			if (ByteCodeList[PC] == (int)AVM.IDefine.ELP_SET_A_sint8 || ByteCodeList[PC] == (int)AVM.IDefine.ELP_SET_A_sint16 || ByteCodeList[PC] == (int)AVM.IDefine.ELP_SET_A_sint32) A = (int)BValue;
 		}
 		
 		private static void SETB() 
@@ -1173,6 +1174,7 @@ namespace n_VM
 			}
 			DoubleWord = true;
 			B = BValue;
+			if (ByteCodeList[PC] == (int)AVM.IDefine.ELP_SET_B_sint8 || ByteCodeList[PC] == (int)AVM.IDefine.ELP_SET_B_sint16 || ByteCodeList[PC] == (int)AVM.IDefine.ELP_SET_B_sint32) B = (int)BValue;
 		}
 		
 		private static void 读取地址_local_uint32() 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using n_ParseNet;
 
 namespace n_ConstString
@@ -14,7 +15,15 @@ namespace n_ConstString
         public static string GetRealValue(string Number, string Type)
         {
             if (Number == null) return (null);
-            Int64 i = Int64.Parse(Number);
+            //fix 的存储值为数值*1024, 范围同 int32
+            if (Type == "fix")
+            {
+                decimal d;
+                if (!decimal.TryParse(Number, NumberStyles.Number, CultureInfo.InvariantCulture, out d)) return (null);
+                return (GetRealValue(ConstString.GetFixValue(Number).ToString(), "int32"));
+            }
+            Int64 i;
+            if (!Int64.TryParse(Number, out i)) return (null);//小数不能赋给整型
             switch (Type)
             {
                 case "bool": if (i > 1) return (null); break;
@@ -124,6 +133,8 @@ namespace n_ConstString
                 string ErrInfo = null;
                 string Info = ConstString.GetValue(ref ErrInfo, VarName, Index);//需要指定第一个字符
                 if (ErrInfo == null) return (null);
+                decimal d;
+                if (ErrInfo == "fix") return (decimal.TryParse(VarName, NumberStyles.Number, CultureInfo.InvariantCulture, out d) ? VarName : null);//小数保留数值, 赋给 fix 时才乘1024
                 return (Info);
             }
             int Address = n_VarList.VarList.GetStaticIndex(UnitName + "." + VarName);
@@ -132,7 +143,9 @@ namespace n_ConstString
                 n_ET.ET.WriteParseError(Index, "未定义的常量: " + UnitName + "." + VarName);
                 return (null);
             }
-            return (n_VarList.VarList.Get(Address).Name);//通过地址找真实变量名
+            n_VarNode.VarNode v = n_VarList.VarList.Get(Address);
+            if (v.isConst) return (v.Value.StartsWith("I ") ? null : v.Value);//常量取其值, 尚未求值时下一轮再算
+            return (v.Name);//通过地址找真实变量名
         }
 
         private static string 双目运算(int Index, string BaseUnitName)
@@ -142,8 +155,12 @@ namespace n_ConstString
             string Number1 = 表达式(int.Parse(ParseNet.NodeSet[Index][1]), BaseUnitName);
             string Number2 = 表达式(int.Parse(ParseNet.NodeSet[Index][3]), BaseUnitName);
             if (Number1 == null || Number2 == null) return (null);
-            Int64 V1 = Int64.Parse(Number1);
-            Int64 V2 = Int64.Parse(Number2);
+            Int64 V1;
+            Int64 V2;
+            if (!Int64.TryParse(Number1, out V1) || !Int64.TryParse(Number2, out V2))
+            {
+                return (小数运算(OPIndex, OPName, decimal.Parse(Number1, CultureInfo.InvariantCulture), decimal.Parse(Number2, CultureInfo.InvariantCulture)));
+            }
             Int64 V = 0;//给真实值时才判断范围
             switch (OPName)
             {
@@ -156,13 +173,32 @@ namespace n_ConstString
             return (V.ToString());
         }
 
+        //有小数的常量运算 (单目负号为 0 - N)
+        private static string 小数运算(int OPIndex, string OPName, decimal V1, decimal V2)
+        {
+            decimal V = 0;
+            switch (OPName)
+            {
+                case "+": V = V1 + V2; break;
+                case "-": V = V1 - V2; break;
+                case "*": V = V1 * V2; break;
+                case "/": V = V1 / V2; break;
+                default: n_ET.ET.WriteParseError(OPIndex, "常量表达式中不支持此运算: " + OPName); break;
+            }
+            return (V.ToString(CultureInfo.InvariantCulture));
+        }
+
         private static string 单目运算(int Index, string BaseUnitName)
         {
             int OPIndex = int.Parse(ParseNet.NodeSet[Index][1]);//运算符
             string OPName = n_WordList.WordList.GetWord(OPIndex);
             string StrN = 表达式(int.Parse(ParseNet.NodeSet[Index][2]), BaseUnitName);//表达式
             if (StrN == null) return (null);
-            Int64 N = Int64.Parse(StrN);
+            Int64 N;
+            if (!Int64.TryParse(StrN, out N))
+            {
+                return (小数运算(OPIndex, OPName, 0, decimal.Parse(StrN, CultureInfo.InvariantCulture)));
+            }
             Int64 V = 0;
             switch (OPName)
             {

@@ -26,6 +26,7 @@ namespace n_ConstString
             {
                 long temp_value = 0;
                 bool isL = false;
+                bool isFix = false;
 
                 if (Const.EndsWith("s"))
                 {
@@ -49,6 +50,7 @@ namespace n_ConstString
                 else
                 {
                     temp_value = SwitchDec(Const);
+                    isFix = Const.IndexOf('.') != -1;
                 }
                 #endregion 取数值表达式值
 
@@ -66,6 +68,12 @@ namespace n_ConstString
                 if(isL)
                 {
                     Type = "uint32,int32";
+                }
+
+                //小数常量是 fix 类型, 数值为小数*1024
+                if (isFix)
+                {
+                    Type = "fix";
                 }
                 #endregion 取数值类型
                 return temp_value.ToString();
@@ -242,10 +250,16 @@ namespace n_ConstString
             
             if (passPoint != 0)
             {
-                return checked((uint)(float.Parse(Const) * 1000)) | 0x40000000; //XX.XXX
+                return GetFixValue(Const);
             }
 
             return long.Parse(Const);
+        }
+
+        //小数 (十进制文本) 转为 fix 的存储值: 四舍五入到 1/1024
+        public static long GetFixValue(string Const)
+        {
+            return (long)Math.Round(decimal.Parse(Const, System.Globalization.CultureInfo.InvariantCulture) * 1024, MidpointRounding.AwayFromZero);
         }
         #endregion 解析数值表达式值
 

@@ -21,6 +21,8 @@ unit KEY
 	}
 	public uint8 OS_EventFlag;
 	uint8 last;
+	//读 PIN 端口: 下载时读控制板的引脚, 仿真时读仿真面板上按键的状态 (模块数据 0: 1 松开, 0 按下)
+	#include <module/KEY/io_$run$.txt>
 
 	public void OS_init()
 	{
@@ -32,7 +34,7 @@ unit KEY
 	//每次调度时检查按键, 状态改变时设置事件标志: 0 按下时, 1 松开时
 	public void OS_thread()
 	{
-		uint8 v = driver.PIN.IN();
+		uint8 v = PinIn();
 		if( v != last ) {
 			last = v;
 			if( v == 0 ) {
@@ -45,6 +47,6 @@ unit KEY
 	}
 	public bool 按下()
 	{
-		return driver.PIN.IN() == 0;
+		return PinIn() == 0;
 	}
 }

@@ -19,14 +19,16 @@ unit LED
 	public void OS_init()
 	{
 		driver.PIN.DIR_OUT();
-		driver.PIN.OUT_0();
+		PinOut( 0 );
 	}
 	public void 点亮()
 	{
-		driver.PIN.OUT_1();
+		PinOut( 1 );
 	}
 	public void 熄灭()
 	{
-		driver.PIN.OUT_0();
+		PinOut( 0 );
 	}
+	//写 PIN 端口: 下载时写控制板的引脚, 仿真时写仿真面板上指示灯的状态 (模块数据 0)
+	#include <module/LED/io_$run$.txt>
 }

@@ -36,6 +36,7 @@ namespace n_LatticeForm
 			AddButton(bar, "buttonReverse", "反色", 370).Click += new EventHandler(ButtonReverseClick);
 			Button ok = AddButton(bar, "buttonOK", "确定", 450);
 			ok.DialogResult = DialogResult.OK;
+			this.AcceptButton = ok;
 			Button cancel = AddButton(bar, "buttonCancel", "取消", 520);
 			cancel.DialogResult = DialogResult.Cancel;
 			this.CancelButton = cancel;
