@@ -13,20 +13,15 @@ namespace n_DescriptionForm
 	/// </summary>
 	public class DescriptionForm : Form
 	{
-		private TextBox textBoxMes;
+		private MesPanel MPanel;
 
 		public DescriptionForm()
 		{
 			this.Text = "模块说明";
 			this.ClientSize = new Size(500, 500);
 			this.StartPosition = FormStartPosition.CenterScreen;
-			textBoxMes = new TextBox();
-			textBoxMes.Name = "textBoxMes";
-			textBoxMes.Multiline = true;
-			textBoxMes.ReadOnly = true;
-			textBoxMes.ScrollBars = ScrollBars.Vertical;
-			textBoxMes.Dock = DockStyle.Fill;
-			this.Controls.Add(textBoxMes);
+			MPanel = new MesPanel();
+			this.Controls.Add(MPanel);
 			this.FormClosing += new FormClosingEventHandler(DescriptionFormFormClosing);
 		}
 
@@ -41,20 +36,11 @@ namespace n_DescriptionForm
 					}
 				}
 			}
-			this.Text = "模块说明 - " + m.Name;
-			if (mm == null) {
-				textBoxMes.Text = "此模块没有说明信息";
-			}
-			else {
-				string s = mm.UserName + ":\n" + mm.ModuleMes + "\n";
-				for (int i = 0; i < mm.MemberMesList.Length; i++) {
-					if (mm.MemberMesList[i].UserName.StartsWith("OS_")) {
-						continue;
-					}
-					s += "\n" + mm.MemberMesList[i].UserName + ":\n" + mm.MemberMesList[i].Mes + "\n";
-				}
-				textBoxMes.Text = s.Replace("\r", "").Replace("\n", "\r\n");
-			}
+			this.Text = mm == null? "此模块没有说明信息": "模块说明 - " + m.Name;
+			MPanel.MM = mm;
+			MPanel.GWidth = this.ClientSize.Width;
+			MPanel.StartY = 0;
+			MPanel.Invalidate();
 			this.Visible = true;
 		}
 

@@ -45,6 +45,8 @@ public class CanvasTests
 		}
 		ImagePanel p = new ImagePanel();
 		p.Size = new Size(800, 600);
+		ImagePanel.AScale = 1024;	// the zoom and the theme are shared by every canvas
+		n_MainSystemData.SystemData.isBlack = false;
 		G.CGPanel = p;
 		G.SimulateMode = false;
 		Warning.ErrorMessage = null;
@@ -126,8 +128,8 @@ public class CanvasTests
 		p.AddMesPanel("此处有错误", 3, a);
 		Bitmap bmp = new Bitmap(p.Width, p.Height);
 		p.DrawToBitmap(bmp, new Rectangle(0, 0, p.Width, p.Height));
-		//the balloon (warning level 3 colour) starts 20 px right of the block, its text 5 px further
-		Color c = bmp.GetPixel(a.SX + a.Width + 22, a.MidY);
+		//the balloon (warning level 3 colour) starts 20 px right of the block; above its text, 30 px in
+		Color c = bmp.GetPixel(a.SX + a.Width + 50, a.MidY - 12);
 		Assert.Equal(Color.FromArgb(236, 192, 189).ToArgb(), c.ToArgb());
 	}
 

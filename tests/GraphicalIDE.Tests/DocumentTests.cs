@@ -224,6 +224,9 @@ public class DocumentTests
 		Assert.False(SystemData.isChanged);
 		File.Delete(SystemData.FilePath());
 		SystemData.isBlack = false;
+		SystemData.StartMode = 0;
+		SystemData.ModuleLanguage = "chinese";
+		SystemData.FormColor = Color.White;
 	}
 
 	[Fact]

@@ -22,13 +22,12 @@ using n_MyButton;
 using n_MyIns;
 using n_MyObject;
 using n_OS;
-using n_StartFile;
 using n_VarPanel;
 using Xunit;
 
 // The jobs of the graphical IDE, each driven from the start as Program.Main joins it:
 // the main window, its menu, and mouse events on its canvas as a person gives them.
-public class MainWindowTests
+public class MainWindowTests : IDisposable
 {
 	static MainForm W;
 	static string Started;	//the file and modules on the canvas right after the start
@@ -58,8 +57,8 @@ public class MainWindowTests
 			Watch = new Timer();
 			Watch.Interval = 100;
 			Watch.Tick += Answer;
-			Watch.Start();
 		}
+		Watch.Start();
 		if (file != null) {
 			W.OpenFile(file);
 		}
@@ -67,6 +66,18 @@ public class MainWindowTests
 		Said.Clear();
 		Warning.ErrorMessage = null;
 		return P;
+	}
+
+	// the other tests of this program share the statics: leave no dialog answerer and no open drawer behind
+	public void Dispose()
+	{
+		Watch.Stop();
+		Answers.Clear();
+		MyModuleLibPanel.Visible = false;
+		ModuleDetail.ShowDetail = false;
+		Warning.ErrorLoadMessage = null;
+		Warning.ErrorMessage = null;
+		Warning.WarningMessage = null;
 	}
 
 	static string Example { get { return Dir + "example.linkboy"; } }
@@ -197,7 +208,8 @@ public class MainWindowTests
 	[Fact]
 	public void Job2_ModuleFromTheLibraryMovesRotatesMirrorsIsRenamedAndDeleted()
 	{
-		Open(StartFile.SFile);
+		Open(null);
+		Menu("文件", "新建");
 		//the drawer: the category "指示灯和按键" (4th line), its modules pop out beside it
 		Click(P.GHead.ModuleButton.X + 10, P.GHead.ModuleButton.Y + 10);
 		int line = 3;
@@ -213,6 +225,8 @@ public class MainWindowTests
 		HardModule h = Find<HardModule>(null);
 		Assert.NotNull(h);
 		Assert.Equal("LED", h.ImageName);
+		//taken at its middle, it lies with its middle where it was dropped
+		Assert.Equal(new Point(600, 400), Screen(h.MidX, h.MidY));
 
 		//move it by dragging
 		int x0 = h.SX, y0 = h.SY;
@@ -331,7 +345,7 @@ public class MainWindowTests
 		int sent = n_AvrdudeTool.AvrdudeTool.Sent.Count;
 		Menu("运行", "编译并下载");
 		Pump(() => !ControlCenter.isBusy() && !P.GHead.isCompile, 60);
-		Assert.True(GUIcoder.ExistError || Warning.ErrorMessage != null);
+		Assert.Contains("[按钮]", GUIcoder.ErrorMessage);
 		Assert.Equal(sent, n_AvrdudeTool.AvrdudeTool.Sent.Count);
 
 		Open(Fresh("compile.linkboy"));
@@ -365,20 +379,29 @@ public class MainWindowTests
 
 		Menu("运行", "仿真");
 		Pump(() => G.SimulateMode || !ControlCenter.isBusy() && !P.GHead.isCompile, 60);
-		Assert.Contains("点亮", n_Compiler.Compiler.SimTempSource);
-		//the compiler does not yet take the simulation code (#.CInsIndex, reported): then its errors are shown
-		if (!G.SimulateMode) {
-			Assert.True(n_ET.ET.isErrors());
-			return;
+		Assert.True(G.SimulateMode, string.Join("|", Said));
+		try {
+			//the LED lights when the simulated button is pressed with the mouse
+			HardModule led = Find<HardModule>("指示灯");
+			Assert.Equal(0, led.DataList[0]);
+			n_SimulateObj.SimulateObj s = key.SimList[0];
+			Point k = Screen(key.MidX + (int)s.X + 1, key.MidY + (int)s.Y + 1);
+			Mouse("Down", k.X, k.Y);
+			Pump(() => led.DataList[0] == 1, 10);
+			Assert.Equal(1, led.DataList[0]);
+			Mouse("Up", k.X, k.Y);
 		}
-		Menu("运行", "仿真");
+		finally {
+			Menu("运行", "仿真");
+		}
 		Assert.False(G.SimulateMode);
 	}
 
 	[Fact]
 	public void Job8_MusicBitmapAndFontVariablesOpenTheirEditorsAndKeepTheEdit()
 	{
-		Open(StartFile.SFile);
+		Open(null);
+		Menu("文件", "新建");
 		//the variable palette's music, picture and font entries
 		GVar[] vars = new GVar[3];
 		int[] ys = { 400, 530, 620 };
@@ -419,7 +442,7 @@ public class MainWindowTests
 		Control code = G.PassBox.Controls.Find("textBoxYanZheng", true)[0];
 		code.Text = "123456789";
 		Said.Clear();
-		typeof(n_PassForm.PassForm).GetMethod("Button1Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(G.PassBox, new object[] { null, EventArgs.Empty });
+		((Button)G.PassBox.Controls.Find("button1", true)[0]).PerformClick();
 		Assert.Contains(Said, s => s.Contains("验证失败"));
 		Assert.False(G.PassBox.isOk());
 		G.PassBox.Visible = false;

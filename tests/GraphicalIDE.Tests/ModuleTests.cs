@@ -130,9 +130,10 @@ public class ModuleTests
 		System.Windows.Forms.Timer t = new System.Windows.Forms.Timer();
 		t.Interval = 50;
 		t.Tick += (s, e) => {
+			if(!f.Visible) return;
 			t.Stop();
 			foreach(System.Windows.Forms.Control c in f.Controls) {
-				if(c.Text == button) ((System.Windows.Forms.Button)c).PerformClick();
+				if(c.Text == button) f.DialogResult = ((System.Windows.Forms.Button)c).DialogResult;
 			}
 		};
 		t.Start();

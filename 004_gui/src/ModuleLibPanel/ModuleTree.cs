@@ -110,9 +110,9 @@ namespace n_ModuleLibPanel
 
 			ModuleDetail.myModuleList = list;
 			ModuleDetail.RefreshEage();
-			ModuleDetail.HTopX = Width;
+			ModuleDetail.HTopX = x - 5;	//提示三角从鼠标处指向右侧模块
 			ModuleDetail.HTopY = line * ItemView.PerHeight;
-			ModuleDetail.HBottomX = Width;
+			ModuleDetail.HBottomX = x - 5;
 			ModuleDetail.HBottomY = (line + 1) * ItemView.PerHeight;
 			ModuleDetail.SX = Width + 60;
 			ModuleDetail.SY = line * ItemView.PerHeight;

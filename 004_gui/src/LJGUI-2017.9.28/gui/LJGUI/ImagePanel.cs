@@ -312,7 +312,7 @@ namespace n_ImagePanel
 			for(int i = 1; myModuleList.NameisUsed(n); i++) {
 				n = name + i;
 			}
-			h.SetUserValue(n, null, lib.Language, WorldX(x), WorldY(y), 0, false);
+			h.SetUserValue(n, null, lib.Language, x - lib.SX, y - lib.SY, 0, false);	//按下处在模块内的偏移, 第一次移动时换成鼠标处的位置
 			MyObject o = h;
 			if(h.isClientModule) {
 				o = new UIModule(h);

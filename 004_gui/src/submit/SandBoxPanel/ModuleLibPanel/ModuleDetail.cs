@@ -105,6 +105,7 @@ namespace n_ModuleLibPanel
 						ModuleTree.CurrentItemView=null;
 					}
 					ModuleDetail.myModuleList=null;
+					ModuleDetail.ShowDetail = false;
 				}
 			}
 			//user mouse move
