@@ -71,7 +71,7 @@ namespace n_ImagePanel
 		public bool isMousePress;
 		public Keys CKeys;
 		public bool MultSelect;
-		public bool ShowLimitWarning;
+		public bool ShowLimitWarning;	//程序量超出主板容量时提示 (下载前)
 		public bool ShowMessage;
 
 		ObjectMesPanel[] MesPanelList;
@@ -114,7 +114,6 @@ namespace n_ImagePanel
 			TakeMoIndex = -1;
 			TakePoIndex = -1;
 			CKeys = Keys.None;
-			ShowLimitWarning = true;
 			ShowMessage = true;
 
 			MyModuleLibPanel.myModuleSelect = ModuleSelect;
