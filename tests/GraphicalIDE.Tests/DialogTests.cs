@@ -142,4 +142,35 @@ public class DialogTests
 		Assert.True(SystemData.isChanged);
 		SystemData.CreateHEXFile = false;
 	}
+
+	// the note editor: its text box above its buttons (layout from NoteForm.resx), 确定 returns the edited text
+	[Fact]
+	public void NoteFormReturnsEditedText()
+	{
+		var f = new n_NoteForm.NoteForm();
+		bool apart = false;
+		f.VisibleChanged += (s, e) => {
+			if (!f.Visible) return;
+			f.BeginInvoke((Action)(() => {
+				Control t = f.Controls.Find("richTextBox1", true)[0];
+				apart = !t.RectangleToScreen(t.ClientRectangle).IntersectsWith(f.button确定.RectangleToScreen(f.button确定.ClientRectangle));
+				t.Text = "按下按钮时点亮指示灯";
+				f.button确定.PerformClick();
+			}));
+		};
+		Assert.Equal("按下按钮时点亮指示灯", f.Run(null, "请在此输入您的注释信息"));
+		Assert.True(apart);
+	}
+
+	// the examples of a module (example/example.txt) in the list under the form's button bar (ExampleForm.resx)
+	[Fact]
+	public void ExampleFormListsTheModulesExamples()
+	{
+		var f = new n_ExampleForm.ExampleForm();
+		f.Run("module/LED/Pack.B");
+		f.Visible = false;
+		Assert.Equal(new[] { "指示灯和按键.linkboy" }, f.GPanel.ModList);
+		Control bar = f.Controls.Find("panel1", false)[0];
+		Assert.True(f.GPanel.Parent.Top >= bar.Bottom && f.GPanel.Height > 0);
+	}
 }

@@ -397,6 +397,34 @@ public class MainWindowTests : IDisposable
 		Assert.False(G.SimulateMode);
 	}
 
+	// the head bar's 仿真 button reads 停止仿真 while simulating, and 仿真 again once stopped
+	[Fact]
+	public void Job7_TheHeadBarsSimulateButtonReadsStopWhileSimulating()
+	{
+		Open(Fresh("simhead.linkboy"));
+		string before = SimButtonPixels();
+		Menu("运行", "仿真");
+		Pump(() => G.SimulateMode || !ControlCenter.isBusy() && !P.GHead.isCompile, 60);
+		Assert.True(G.SimulateMode, string.Join("|", Said));
+		string running = SimButtonPixels();
+		Menu("运行", "仿真");
+		Assert.NotEqual(before, running);
+		Assert.Equal(before, SimButtonPixels());
+	}
+
+	// the inside of the simulate button as the head bar draws it
+	static string SimButtonPixels()
+	{
+		n_Head_MtButton.C_MyButton b = P.GHead.SimButton;
+		using (Bitmap m = new Bitmap(P.Width, n_Head.Head.HeadHeight)) {
+			using (Graphics g = Graphics.FromImage(m)) P.GHead.Draw(g, P.Width);
+			var s = new System.Text.StringBuilder();
+			for (int y = b.Y + 1; y < b.Y + b.Height; y++)
+				for (int x = b.X + 1; x < b.X + b.Width; x++) s.Append(m.GetPixel(x, y).ToArgb() & 0xffffff).Append(',');
+			return s.ToString();
+		}
+	}
+
 	[Fact]
 	public void Job8_MusicBitmapAndFontVariablesOpenTheirEditorsAndKeepTheEdit()
 	{

@@ -134,6 +134,9 @@ namespace n_Head
 			MyModuleLibPanel.Draw(g);
 
 			g.FillRectangle(HeadBrush, 0, 0, width, HeadHeight);
+			//仿真/调试中 ControlCenter 设置 tempValue (如 "停止仿真"), 按钮显示它
+			SimButton.Text = SimButton.tempValue ?? "仿真";
+			DebugButton.Text = DebugButton.tempValue ?? "调试";
 			for(int i = 0; i < ButtonList.Length; i++) {
 				ButtonList[i].Draw(g);
 			}
