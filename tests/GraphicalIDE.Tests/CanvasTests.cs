@@ -32,9 +32,7 @@ public class CanvasTests
 	{
 		if (!Inited)
 		{
-			//the test host's base folder has no trailing separator, as the program's has
-			AppDomainSetup setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
-			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+			TestHost.ProgramBase();
 			OS.Init();
 			GUIset.Init();
 			n_EXP.EXP.Init();

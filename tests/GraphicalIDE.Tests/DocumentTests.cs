@@ -37,8 +37,7 @@ public class DocumentTests
 	internal static ImagePanel NewCanvas()
 	{
 		if (!Inited) {
-			AppDomainSetup setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
-			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+			TestHost.ProgramBase();
 			OS.Init();
 			GUIset.Init();
 			n_EXP.EXP.Init();

@@ -40,8 +40,7 @@ public class MainWindowTests : IDisposable
 
 	static MainWindowTests()
 	{
-		AppDomainSetup setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
-		setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+		TestHost.ProgramBase();
 		Dir = Path.Combine(Path.GetTempPath(), "gide" + Guid.NewGuid().ToString("N")) + "/";
 		Directory.CreateDirectory(Dir);
 		File.Copy(AppDomain.CurrentDomain.BaseDirectory + "example/指示灯和按键.linkboy", Dir + "example.linkboy");

@@ -22,8 +22,7 @@ public class VMTests
 	static void Run(string body)
 	{
 		if(!Loaded) {
-			AppDomainSetup setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppDomain.CurrentDomain);
-			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "/";
+			TestHost.ProgramBase();
 			n_OS.OS.Init();
 			Compiler.FileLoadInit();
 			Loaded = true;
