@@ -904,7 +904,7 @@ namespace n_HardModule
             }
             else
             {
-                if (myObjectList.SelectPort != null && myObjectList.SelectPort.FuncName == "INTERFACE")
+                if (myObjectList.SelectPort != null && myObjectList.SelectPort.FuncName == ",INTERFACE,")
                 {
                     //检测是否模块自身
                     if (myObjectList.SelectPort.Owner == this)
