@@ -23,12 +23,7 @@ namespace n_CompileMessageForm
 			MesText.BackColor=Color.White;
 			this.Controls.Add(MesText);
 			
-			this.FormClosing+=delegate(object sender,FormClosingEventArgs e) {
-				if(e.CloseReason==CloseReason.UserClosing) {
-					e.Cancel=true;
-					this.Hide();
-				}
-			};
+			n_FormSet.FormSet.HideOnClose(this);
 		}
 		
 		public void Run()

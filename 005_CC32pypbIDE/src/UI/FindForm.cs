@@ -32,12 +32,7 @@ namespace n_FindForm
 			AddButton("替换",270,38).Click+=delegate { Replace(); };
 			AddButton("全部替换",270,68).Click+=delegate { ReplaceAll(); };
 			
-			this.FormClosing+=delegate(object sender,FormClosingEventArgs e) {
-				if(e.CloseReason==CloseReason.UserClosing) {
-					e.Cancel=true;
-					this.Hide();
-				}
-			};
+			n_FormSet.FormSet.HideOnClose(this);
 		}
 		
 		TextBox AddTextBox(string Label,int y)

@@ -57,12 +57,7 @@ namespace n_USBASP
 			
 			CodeBox.Init(CodeText,LineLabel);
 			
-			this.FormClosing+=delegate(object sender,FormClosingEventArgs e) {
-				if(e.CloseReason==CloseReason.UserClosing) {
-					e.Cancel=true;
-					this.Hide();
-				}
-			};
+			n_FormSet.FormSet.HideOnClose(this);
 		}
 		
 		Button AddButton(Control c,string Text,int x)

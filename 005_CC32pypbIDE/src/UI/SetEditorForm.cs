@@ -59,12 +59,7 @@ namespace n_SetEditorForm
 			b.Click+=delegate { Apply(); this.Hide(); };
 			this.Controls.Add(b);
 			
-			this.FormClosing+=delegate(object sender,FormClosingEventArgs e) {
-				if(e.CloseReason==CloseReason.UserClosing) {
-					e.Cancel=true;
-					this.Hide();
-				}
-			};
+			n_FormSet.FormSet.HideOnClose(this);
 		}
 		
 		CheckBox AddCheck(string Text,int y)

@@ -44,12 +44,7 @@ namespace n_TToolForm
 			b.Click+=delegate { Apply(); this.Hide(); };
 			this.Controls.Add(b);
 			
-			this.FormClosing+=delegate(object sender,FormClosingEventArgs e) {
-				if(e.CloseReason==CloseReason.UserClosing) {
-					e.Cancel=true;
-					this.Hide();
-				}
-			};
+			n_FormSet.FormSet.HideOnClose(this);
 		}
 		
 		ComboBox AddCombo(string Text,int y)

@@ -37,6 +37,17 @@ namespace n_FormSet
 			f.CancelButton = buttonCancel;
 		}
 
+		//用户关闭时只是隐藏 (程序退出时才真正关闭)
+		public static void HideOnClose(Form f)
+		{
+			f.FormClosing += delegate(object sender, FormClosingEventArgs e) {
+				if (e.CloseReason == CloseReason.UserClosing) {
+					e.Cancel = true;
+					f.Hide();
+				}
+			};
+		}
+
 		//在对话框上添加一个带标签的控件
 		public static T Add<T>(Form f, T c, string Name, string Label, int x, int y, int w, int h) where T : Control
 		{
