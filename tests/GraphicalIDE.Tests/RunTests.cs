@@ -21,7 +21,6 @@ using Xunit;
 // event tasks, the key's simulated state reaches the program and the LED's state reaches the simulated LED.
 public class RunTests
 {
-	static bool Loaded;
 	ImagePanel P;
 
 	HardModule Module(string name)
@@ -71,23 +70,6 @@ public class RunTests
 		}
 	}
 
-	// compiles the program for the VM and starts it
-	static void Start(string code)
-	{
-		if (!Loaded) {
-			Compiler.FileLoadInit();
-			Loaded = true;
-		}
-		string path = Path.Combine(Path.GetTempPath(), "run_test_" + Guid.NewGuid().ToString("N") + ".c");
-		File.WriteAllText(path, code);
-		Compiler.Compile(path, 0);
-		File.Delete(path);
-		Assert.False(ET.isErrors(), ET.Show());
-		VM.Init();
-		AVM.Init();
-		AVM.Run(n_Decode.Decode.ByteCodeList, n_Decode.Decode.BCLength);
-	}
-
 	// generates the simulation form, compiles it for the VM and starts it on the reset modules
 	void Simulate()
 	{
@@ -98,7 +80,7 @@ public class RunTests
 		File.Delete(G.ccode.PathAndName);
 		Assert.Contains("CreateTask( #addr 按钮_按下时 )", code);
 		P.myModuleList.ResetSim();
-		Start(code);
+		VMTests.Start(code);
 		AVM.RunSteps(20000);
 	}
 
@@ -149,7 +131,7 @@ public class RunTests
 	{
 		const string os = "#include <system/predefine.txt>\n#define $chip$ VM\n#setcpu VM\n#.VM = #.COM_MCU;\nOS0 =\n#include <system/os/os.txt>\n" +
 			"const uint8 R0 = 0; OS0.RUN_NUMBER = R0;\nconst uint8 R1 = 0; OS0.RUN100us_NUMBER = R1;\n#.OS = OS0;\n";
-		Start(os +
+		VMTests.Start(os +
 			"uint8 a;\nuint8 b;\nuint8 c;\nuint8 drv;\nuint8 rc;\nuint8 seen;\nuint8 t;\n" +
 			"void A()\n{\n\ta += 1;\n\twhile( b == 0 ) { OS0.Schedule(); }\n\tseen = rc;\n}\n" +
 			"void B()\n{\n\tb += 1;\n}\nvoid C()\n{\n\tc += 1;\n}\nvoid D()\n{\n\tdrv += 1;\n}\n" +

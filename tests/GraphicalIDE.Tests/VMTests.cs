@@ -18,8 +18,8 @@ public class VMTests
 {
 	static bool Loaded;
 
-	// compiles the program and runs it in the VM until it quits
-	static void Run(string body)
+	// compiles the program (as the IDEs start the compiler) and starts its byte code in the VM
+	public static void Start(string code)
 	{
 		if(!Loaded) {
 			TestHost.ProgramBase();
@@ -28,13 +28,19 @@ public class VMTests
 			Loaded = true;
 		}
 		string path = Path.Combine(Path.GetTempPath(), "vm_test_" + Guid.NewGuid().ToString("N") + ".c");
-		File.WriteAllText(path, "#setcpu VM\n" + body);
+		File.WriteAllText(path, code);
 		Compiler.Compile(path, 0);
 		File.Delete(path);
 		Assert.False(ET.isErrors(), ET.Show());
 		VM.Init();
 		AVM.Init();
 		AVM.Run(n_Decode.Decode.ByteCodeList, n_Decode.Decode.BCLength);
+	}
+
+	// compiles the program and runs it in the VM until it quits
+	static void Run(string body)
+	{
+		Start("#setcpu VM\n" + body);
 		AVM.RunSteps(100000);
 		Assert.True(VM.isQuit);		// main returned on the empty stack
 		Assert.False(AVM.isRunning);
