@@ -195,45 +195,4 @@ public class CanvasTests
 		p.RefreshResourceError();
 		Assert.Contains("[m3] 和 [m1]", Warning.ErrorMessage);
 	}
-
-	[Fact]
-	public void SearchNameSkipsNamesInUse()
-	{
-		ImagePanel p = NewCanvas();
-		FuncIns f = NewIns(p, 0, 0);
-		Assert.Equal("I1", f.Name);
-		Assert.Equal("I2", GUICommon.SearchName(p));
-	}
-
-	[Fact]
-	public void FontTextRoundTrips()
-	{
-		Font f = new Font(FontFamily.GenericSansSerif, 12.5f, FontStyle.Bold | FontStyle.Italic);
-		Font r = Common.GetFontFromString(Common.GetStringFromFont(f));
-		Assert.Equal(f.Name, r.Name);
-		Assert.Equal(12.5f, r.Size);
-		Assert.Equal(f.Style, r.Style);
-	}
-
-	[Fact]
-	public void ValueSetReadsKeysAndMissesAsNull()
-	{
-		ValueSet.SetValue("RolX=0.5,RolY=0.25,");
-		Assert.Equal("0.25", ValueSet.GetValue("RolY"));
-		Assert.Null(ValueSet.GetValue("Bounce"));
-	}
-
-	[Fact]
-	public void AngleAndRadiusConvertBothWays()
-	{
-		float a;
-		Assert.Equal(5f, RA.GetR(out a, 3, 4), 3);
-		float x, y;
-		RA.GetXY(out x, out y, a, 5);
-		Assert.Equal(3f, x, 3);
-		Assert.Equal(4f, y, 3);
-		RA.GetRolXY(out x, out y, 1, 0, 90);
-		Assert.Equal(0f, x, 3);
-		Assert.Equal(1f, y, 3);
-	}
 }

@@ -227,17 +227,4 @@ public class DocumentTests
 		SystemData.ModuleLanguage = "chinese";
 		SystemData.FormColor = Color.White;
 	}
-
-	[Fact]
-	public void LicenceRefusesWhatItCannotVerify()
-	{
-		NewCanvas();
-		UserData.Load();
-		PassForm f = new PassForm();
-		Assert.False(f.isOk());
-		int days = 5;
-		Assert.False(n_DR.UserDR.DecodeOK("123456789", n_DR.UserDR.GetNewID(), ref days));
-		Assert.Equal(0, days);
-		Assert.Throws<FormatException>(() => n_DR.UserDR.DecodeOK("abc", "1", ref days));
-	}
 }

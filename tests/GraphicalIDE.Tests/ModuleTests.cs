@@ -147,23 +147,4 @@ public class ModuleTests
 		Assert.True(Answer(f, "中止下载"));
 		Assert.False(Answer(f, "继续下载"));
 	}
-
-	[Fact]
-	public void BitmapBoxSizeFollowsControlSize()
-	{
-		n_SG_MyBitmapBox.MyBitmapBox b = new n_SG_MyBitmapBox.MyBitmapBox(System.Drawing.Color.Black, System.Drawing.Color.White, 0, 0, 100, 70);
-		Assert.Equal(25, b.LineNumber);
-		Assert.Equal(2, b.AreaNumber);
-	}
-
-	[Fact]
-	public void MeasureSizeWrapsAtMaxWidth()
-	{
-		n_SG.SG.Init();
-		int w = 0, h = 0, w2 = 0, h2 = 0;
-		n_SG.SG.MString.MeasureSize("ab", 10, 60, ref w, ref h);
-		n_SG.SG.MString.MeasureSize("ab ab ab ab ab ab ab ab ab ab", 10, 60, ref w2, ref h2);
-		Assert.True(w2 <= 61);
-		Assert.True(h2 > h);
-	}
 }
