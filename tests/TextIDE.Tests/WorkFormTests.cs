@@ -98,6 +98,12 @@ public class WorkFormTests : IClassFixture<IDE>
 		typeof(Control).GetMethod(on, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { e });
 	}
 
+	//按键和点击像 Mono 从 X 收到的那样经过文本框的窗口过程
+	static void Send(Control c, int msg, int w, int l)
+	{
+		typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { Message.Create(c.Handle, msg, (IntPtr)w, (IntPtr)l) });
+	}
+
 	//在界面线程上执行一个会弹出消息框的操作, 等消息框出现后点击它的按键 (Mono 的消息框是一个窗体)
 	static void Answer(Action act, string caption, string button)
 	{
@@ -142,6 +148,35 @@ public class WorkFormTests : IClassFixture<IDE>
 			Assert.Equal(Loop, t.Text);
 			t.Redone();
 			Assert.Contains("uint8 mycount;", t.Text);
+		});
+	}
+
+	[Fact]
+	public void EnterAddsOneLineWithTheIndentationAndOneUndoRemovesIt()
+	{
+		Open("p.c", Loop);
+		UI(() => {
+			var t = Program.ctext;
+			int end = Loop.IndexOf("\n\twhile");
+			t.Select(end, 0);
+			Send(t, 0x100, (int)Keys.Enter, 0);	//WM_KEYDOWN
+			Send(t, 0x102, '\r', 0);	//WM_CHAR
+			Assert.Equal(Loop.Insert(end, "\n\t"), t.Text);
+			t.Undone();
+			Assert.Equal(Loop, t.Text);
+		});
+	}
+
+	[Fact]
+	public void AClickBelowTheLastLinePutsTheCaretThere()
+	{
+		Open("q.c", Loop);
+		UI(() => {
+			var t = Program.ctext;
+			var at = t.GetPositionFromCharIndex(t.Text.Length);
+			Send(t, 0x201, 1, (at.Y + 40) << 16 | (at.X + 5));	//WM_LBUTTONDOWN
+			Send(t, 0x202, 0, (at.Y + 40) << 16 | (at.X + 5));	//WM_LBUTTONUP
+			Assert.Equal(t.Text.Length, t.SelectionStart);
 		});
 	}
 

@@ -112,7 +112,7 @@ namespace n_ctext
             FIndex = this.GetCharIndexFromPosition(e.Location);
             int line = this.GetLineFromCharIndex(FIndex);
             StartIndex = this.GetFirstCharIndexFromLine(line);
-            if (Text[FIndex] == '\n')
+            if (FIndex >= Text.Length || Text[FIndex] == '\n')
             {
                 isAllLine = true ;
                 AllLineTick = FirstClickNumber;
@@ -517,6 +517,7 @@ namespace n_ctext
             if (isSystemFile && !SystemData.isSuperUser && e.KeyCode == Keys.Enter)
             {
                 e.Handled = true;
+                e.SuppressKeyPress = true;
                 return;
             }
 
@@ -524,6 +525,7 @@ namespace n_ctext
             {
                 SwitchReturnButton();
                 e.Handled = true;
+                e.SuppressKeyPress = true;
 
             }
             else
