@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Collections.Generic;
+using n_ATMEGA_Assembler;
 
 namespace n_ISPcommon
 {
@@ -63,37 +64,15 @@ namespace n_ISPcommon
 		//显示文本 (可能已被修改) -> Intel HEX 文本
 		public static string ViewToHex(string ViewText)
 		{
-			List<byte> b=new List<byte>();
+			SortedDictionary<int,byte> b=new SortedDictionary<int,byte>();
 			foreach(string Line in ViewText.Split('\n'))
 			{
 				if(Line.Length<48)
 					continue;
 				foreach(string s in Line.Remove(48).Trim(' ').Split(' '))
-					b.Add(Convert.ToByte(s,16));
+					b.Add(b.Count,Convert.ToByte(s,16));
 			}
-			StringBuilder sb=new StringBuilder();
-			for(int a=0;a<b.Count;a+=16)
-			{
-				if(a%0x10000==0 && a!=0)
-					sb.Append(Record(0,4,new byte[]{(byte)(a>>24),(byte)(a>>16)}));
-				int n=Math.Min(16,b.Count-a);
-				sb.Append(Record(a%0x10000,0,b.GetRange(a,n).ToArray()));
-			}
-			sb.Append(":00000001FF\n");
-			return sb.ToString();
-		}
-		
-		static string Record(int Address,int Type,byte[] Data)
-		{
-			int sum=Data.Length+(Address>>8)+(Address&0xFF)+Type;
-			StringBuilder sb=new StringBuilder(":"+Data.Length.ToString("X2")+Address.ToString("X4")+Type.ToString("X2"));
-			foreach(byte d in Data)
-			{
-				sb.Append(d.ToString("X2"));
-				sum+=d;
-			}
-			sb.Append(((256-sum%256)%256).ToString("X2")+"\n");
-			return sb.ToString();
+			return ATMEGA_Assembler.ToIntelHex(b);
 		}
 	}
 }

@@ -310,7 +310,7 @@ namespace n_ATMEGA_Assembler {
 		}
 
 		//Intel HEX: 每条记录最多16字节, 超过64K时加扩展线性地址记录
-		static string ToIntelHex( SortedDictionary<int, byte> Bytes ) {
+		public static string ToIntelHex( SortedDictionary<int, byte> Bytes ) {
 			StringBuilder Result = new StringBuilder( "" );
 			List<int> Address = new List<int>( Bytes.Keys );
 			int Segment = 0;
