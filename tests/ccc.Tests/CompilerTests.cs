@@ -1,8 +1,12 @@
 using System;
 using System.IO;
+using System.Reflection;
 using Xunit;
 using n_Compiler;
 using n_ET;
+using n_Interface;
+using n_VarList;
+using n_VM;
 
 // 编译器的状态都是静态的: 测试不能并行
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -57,26 +61,36 @@ public class CompilerTests
 	[Fact]
 	public void CompileVM()
 	{
-		string[] r = Compiler.Compile(Write("#setcpu VM\n" + Body), 0);
-		Assert.False(ET.isErrors(), ET.Show());
-		Assert.Single(r);
-		Assert.True(n_Decode.Decode.BCLength > 0);
+		CompilesFor("VM", Body);
+		Assert.Equal(5, VM.Mem.Get_uint8(Addr("count")));
 	}
 
+	// 最后的 count = 5: mov 36,#5; mov 32,36; ret
 	[Fact]
 	public void CompileMCS51()
 	{
-		string[] r = Compiler.Compile(Write("#setcpu MCS51\n" + Body), 0);
-		Assert.False(ET.isErrors(), ET.Show());
-		Assert.EndsWith(":00000001FF", r[0].TrimEnd());
+		CompilesFor("MCS51", Body, "75240585242022");
 	}
 
+	// 最后的 count = 5: ldi r24,5; sts 256,r24; ret
 	[Fact]
 	public void CompileMEGA328()
 	{
-		string[] r = Compiler.Compile(Write("#setcpu MEGA328\n" + Body), 0);
-		Assert.False(ET.isErrors(), ET.Show());
-		Assert.EndsWith(":00000001FF", r[0].TrimEnd());
+		CompilesFor("MEGA328", Body, "85E0809300010895");
+	}
+
+	// 两个芯片: 其后的芯片以 #setcpu 和 #resetcompiler 开始, 各芯片有起始函数; ccc 按芯片序号写出各自格式的文件
+	[Fact]
+	public void TwoChipsEachWriteTheirFile()
+	{
+		string path = Write("#setcpu VM\nuint8 a;\nvoid main0()\n{\n\ta = 42;\n}\n#.start = main0;\n" +
+			"#setcpu MEGA328\n#resetcompiler\nuint8 b;\nvoid main1()\n{\n\tb = 5;\n}\n#.start = main1;\n");
+		Assert.Equal(0, typeof(Compiler).Assembly.GetType("ccc.Program").GetMethod("Build", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { path }));
+		path = Path.ChangeExtension(path, null);
+		byte[] vex = File.ReadAllBytes(path + "0.vex");
+		Run(vex, vex.Length);
+		Assert.Equal(42, VM.Mem.Get_uint8(Addr("a")));
+		Assert.Contains("85E0809300010895", Data(File.ReadAllText(path + "1.hex")));
 	}
 
 	[Fact]
@@ -125,44 +139,84 @@ public class CompilerTests
 		Assert.Contains("VMX", ET.Show());
 	}
 
-	static void CompilesFor(string cpu, string text)
+	// 编译; 芯片的 HEX 数据须含 code (机器码的十六进制串, 正则), VM 的字节码在虚拟机中运行
+	static void CompilesFor(string cpu, string text, string code = null)
 	{
 		string[] r = Compiler.Compile(Write("#setcpu " + cpu + "\n" + text), 0);
 		Assert.False(ET.isErrors(), cpu + ": " + ET.Show());
 		Assert.Single(r);
+		if (cpu == "VM")
+			Run(n_Decode.Decode.ByteCodeList, n_Decode.Decode.BCLength);
+		else if (code != null)
+			Assert.Matches(code, Data(r[0]));
 	}
 
-	// 图形界面生成的程序: 登记任务用函数和标号的地址 (#addr)
+	// 字节码经 AVM.Run 装入虚拟机, 运行到 main 返回
+	static void Run(byte[] code, int length)
+	{
+		VM.Init();
+		AVM.Init();
+		AVM.Run(code, length);
+		AVM.RunSteps(100000);
+		AVM.Close();
+	}
+
+	static uint Addr(string name)
+	{
+		return uint.Parse(VarList.GetAddr(VarList.GetStaticIndex("#." + name)));
+	}
+
+	// Intel HEX 各记录的数据
+	static string Data(string hex)
+	{
+		string d = "";
+		foreach (string l in hex.Split('\n'))
+			if (l.StartsWith(":"))
+				d += l.Substring(9, 2 * Convert.ToInt32(l.Substring(1, 2), 16));
+		return d;
+	}
+
+	// 图形界面生成的程序: 登记任务用函数和标号的地址 (#addr); job 取其后的循环的地址
+	// MEGA328: ldi r24,lo8(D); ldi r25,hi8(D); sts 256,r24; sts 257,r25; D: jmp D   MCS51: mov dptr,#D; ... D: ljmp D
 	[Theory]
-	[InlineData("VM")]
-	[InlineData("MEGA328")]
-	[InlineData("MCS51")]
-	public void FunctionAndLabelAddress(string cpu)
+	[InlineData("VM", null)]
+	[InlineData("MEGA328", @"8(.)E(.)9(.)E(.)80930001909301010C94\2\1\4\3")]
+	[InlineData("MCS51", @"90(....)85822285832385222085232102\1")]
+	public void FunctionAndLabelAddress(string cpu, string code)
 	{
 		string t = cpu == "VM" ? "uint24" : "uint16";
-		CompilesFor(cpu, t + " job;\nvoid on()\n{\n}\nvoid main()\n{\n\tjob = #addr on;\n\tjob = #addr dispatch;\n\tdispatch:\n\tforever {\n\t}\n}\n");
+		CompilesFor(cpu, t + " job;\nvoid on()\n{\n}\nvoid main()\n{\n\tjob = #addr on;\n\tjob = #addr dispatch;\n\tdispatch:\n\tforever {\n\t}\n}\n", code);
+		if (cpu == "VM")
+			Assert.Equal(VM.PC, VM.Mem.Get_uint24(Addr("job")));
 	}
 
-	// 整型变量的位分量: 事件标志 flag.0(bit)
+	// 整型变量的位分量: 事件标志 flag.0(bit); 读 flag 的第3位 (bst r24,3 / anl a,#8), 写入 (bld r24,3 / anl a,#247; orl a,b)
 	[Theory]
-	[InlineData("VM")]
-	[InlineData("MEGA328")]
-	[InlineData("MCS51")]
-	public void BitComponentReadAndWrite(string cpu)
+	[InlineData("VM", null)]
+	[InlineData("MEGA328", "8091000183FB.*40FB83F980930001")]
+	[InlineData("MCS51", "E5205408.*E52054F745F0F520")]
+	public void BitComponentReadAndWrite(string cpu, string code)
 	{
-		CompilesFor(cpu, "uint8 flag;\nvoid main()\n{\n\tif( flag.3(bit) == 1 ) {\n\t\tflag.3(bit) = 0;\n\t}\n}\n");
+		CompilesFor(cpu, "uint8 flag;\nvoid main()\n{\n\tflag = 13;\n\tif( flag.3(bit) == 1 ) {\n\t\tflag.3(bit) = 0;\n\t}\n}\n", code);
+		if (cpu == "VM")
+			Assert.Equal(5, VM.Mem.Get_uint8(Addr("flag")));
 	}
 
 	// 数组下标, 结构体成员, 引用成员 (-> 连接和经引用写入) 经过芯片系统单元 base 的读写接口
+	// 装入 300 求补得 -300, 其后 tcb 的元素长 3 (ldi r16,3; mul r20,r16) / 2 (MCS51 的引用长 1: mov b,#2; mul ab)
 	[Theory]
-	[InlineData("VM")]
-	[InlineData("MEGA328")]
-	[InlineData("MCS51")]
-	public void ArrayStructAndReferenceMembers(string cpu)
+	[InlineData("VM", null)]
+	[InlineData("MEGA328", "8CE291E0909581959F4F.*03E0409F")]
+	[InlineData("MCS51", "75362C753701C3E49536F536E49537F537.*75F002A4")]
+	public void ArrayStructAndReferenceMembers(string cpu, string code)
 	{
 		CompilesFor(cpu,
 			"struct TCB\n{\n\t->uint8 e;\n\tuint8 k;\n}\n[struct TCB*4] tcb;\n[int16*4] w;\nuint8 n;\nuint8 x;\n" +
-			"void main()\n{\n\tw[n] = -300;\n\ttcb[n].k = 9;\n\ttcb[n].e -> x;\n\ttcb[n].e = 200;\n\tx = tcb[n].k + 1;\n}\n");
+			"void main()\n{\n\tw[n] = -300;\n\ttcb[n].k = 9;\n\ttcb[n].e -> x;\n\ttcb[n].e = 200;\n\tx = tcb[n].k + 1;\n}\n", code);
+		if (cpu == "VM") {
+			Assert.Equal(-300, VM.Mem.Get_sint16(Addr("w")));
+			Assert.Equal(10, VM.Mem.Get_uint8(Addr("x")));
+		}
 	}
 
 	// 连接到另一个常量的常量取那个常量的值 (生成的程序: 模块.driver.ID = 模块_simsurport_ID;)
@@ -176,16 +230,17 @@ public class CompilerTests
 	}
 
 	// 32位整数 (图形界面的数值变量是 int32): 运算, 比较, 转换, 函数的形参和返回值
+	// a = -100000: 装入 100000 (0x000186A0) 的四个字节, 求补
 	[Theory]
-	[InlineData("MEGA328")]
-	[InlineData("MCS51")]
-	public void Int32Arithmetic(string cpu)
+	[InlineData("MEGA328", "60EA76E881E090E090958095709561957F4F8F4F9F4F")]
+	[InlineData("MCS51", "7536A0753786753801753900C3E49536F536E49537F537")]
+	public void Int32Arithmetic(string cpu, string code)
 	{
 		CompilesFor(cpu, "int32 a;\nint32 b;\nuint32 u;\nint8 s;\nbool ok;\nint32 f( int32 x )\n{\n\treturn x * 3;\n}\n" +
-			"void main()\n{\n\ta = -100000;\n\ts = -5;\n\tb = f( a ) / 7 % s - -a;\n\tu = 100000;\n\tu = u << 4 >> 1;\n\tok = a < b && (int16)b != 0;\n}\n");
+			"void main()\n{\n\ta = -100000;\n\ts = -5;\n\tb = f( a ) / 7 % s - -a;\n\tu = 100000;\n\tu = u << 4 >> 1;\n\tok = a < b && (int16)b != 0;\n}\n", code);
 	}
 
-	// 程序存储器中的字符串和常量数组: 经芯片系统单元 CODE 的读接口
+	// 程序存储器中的字符串和常量数组: 经芯片系统单元 CODE 的读接口; 芯片的代码中有 t 和 "AB"
 	[Theory]
 	[InlineData("VM")]
 	[InlineData("MEGA328")]
@@ -193,7 +248,9 @@ public class CompilerTests
 	public void StringsInCode(string cpu)
 	{
 		CompilesFor(cpu, "[#.code uint16*3] t = [ 5, 300, 7 ];\nuint8 x;\nuint8 f( [#.code uint8*?] p )\n{\n\treturn p[1];\n}\n" +
-			"void main()\n{\n\tx = f( \"AB\" );\n\tif( t[x] == 300 ) {\n\t\tx = 0;\n\t}\n}\n");
+			"void main()\n{\n\tx = f( \"AB\" ) - 65;\n\tif( t[x] == 300 ) {\n\t\tx = 9;\n\t}\n}\n", "05002C0107004142");
+		if (cpu == "VM")
+			Assert.Equal(9, VM.Mem.Get_uint8(Addr("x")));
 	}
 	// 小数 fix (数值*1024, 图形界面的"小数"变量): 运算, 比较, 函数的形参和返回值; 乘除用运行库
 	[Theory]
@@ -218,19 +275,21 @@ public class CompilerTests
 		Assert.Contains("sys_sdiv32", string.Join("\n", Compiler.ASMList));
 	}
 
-	// bit 的位运算, 16/32 位无符号数按变量移位
+	// bit 的位运算, 16/32 位无符号数按变量移位; x >> x 的循环: lsr r25; ror r24; ror r23; ror r22; dec r18; brne
+	// (MCS51: clr c; 从高字节起四次 mov a,d; rrc a; mov d,a; djnz 14h)
 	[Theory]
-	[InlineData("MEGA328")]
-	[InlineData("MCS51")]
-	public void BitOperatorsAndShifts(string cpu)
+	[InlineData("MEGA328", "96958795779567952A95D1F7")]
+	[InlineData("MCS51", "C3E52C13F52CE52B13F52BE52A13F52AE52913F529D514E8")]
+	public void BitOperatorsAndShifts(string cpu, string code)
 	{
-		CompilesFor(cpu, "bit k;\nbit m;\nuint16 w;\nuint32 x;\nuint8 n;\nvoid main()\n{\n\tk = ~m & k | m ^ k;\n\tw = w << n >> w;\n\tx = x << x >> x;\n}\n");
+		CompilesFor(cpu, "bit k;\nbit m;\nuint16 w;\nuint32 x;\nuint8 n;\nvoid main()\n{\n\tk = ~m & k | m ^ k;\n\tw = w << n >> w;\n\tx = x << x >> x;\n}\n", code);
 	}
 	// 超出 int32 范围的常量: 可赋给 uint32, 赋给 int32 时报错 (不崩溃)
 	[Fact]
 	public void ConstantAboveInt32Range()
 	{
 		CompilesFor("VM", "uint32 x;\nvoid main()\n{\n\tx = 0x89ABCDEF;\n}\n");
+		Assert.Equal(0x89ABCDEF, VM.Mem.Get_uint32(Addr("x")));
 		Assert.Null(Compiler.Compile(Write("#setcpu VM\nint32 y;\nvoid main()\n{\n\ty = 4000000000;\n}\n"), 0));
 		Assert.Contains("第5行", ET.Show());
 	}
@@ -247,3 +306,7 @@ public class CompilerTests
 		Assert.Contains("第2行", ET.Show());
 	}
 }
+
+// AVM.cs 的接口调用也写图形界面的模块; ccc 没有图形界面, 只给它这些名字
+static class G { public static Panel CGPanel; public class Panel { public Panel myModuleList; public n_MyObject.MyObject[] ModuleList; } }
+namespace n_MyObject { class MyObject { public int[] DataList; public bool DataListChanged; } }

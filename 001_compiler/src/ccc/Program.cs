@@ -46,6 +46,7 @@ namespace ccc
             for(int i=0;i<HEXFileList.Length;i++)
             {
                 Config.SetChipIndex(i);
+                if(HEXFileList[i]==null) continue;
                 string ext=Config.GetCPU()=="VM"?".vex":".hex";
                 string targetFile=filePath+AppName+(HEXFileList.Length==1?"":Config.GetChipName())+ext;
                 if(Config.GetCPU()=="VM")
@@ -57,7 +58,6 @@ namespace ccc
                 }
                 else
                 {
-                    if(HEXFileList[i]==null) continue;
                     n_OS.VIO.SaveTextFile(targetFile,HEXFileList[i]);
                 }
                 Console.WriteLine(targetFile);

@@ -209,6 +209,7 @@ namespace n_Compiler {
 			if ( ET.isErrors() ) return null;
 
 			for( i=0; i<Source.Length; i++ ) {
+				n_Config.Config.SetChipIndex( i );
 				if( n_Config.Config.GetCPU().StartsWith("MEGA") ) {
 					Result[i] = n_ATMEGA_Assembler.ATMEGA_Assembler.ToHexCode( Result[i] );
 				}
