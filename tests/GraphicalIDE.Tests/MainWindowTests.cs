@@ -107,10 +107,10 @@ public class MainWindowTests : IDisposable
 		}
 	}
 
-	static void Mouse(string ev, int x, int y)
+	static void Mouse(string ev, int x, int y, MouseButtons button = MouseButtons.Left)
 	{
 		typeof(Control).GetMethod("OnMouse" + ev, BindingFlags.NonPublic | BindingFlags.Instance)
-			.Invoke(P, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+			.Invoke(P, new object[] { new MouseEventArgs(button, 1, x, y, 0) });
 	}
 
 	static void Click(int x, int y)
@@ -138,6 +138,18 @@ public class MainWindowTests : IDisposable
 	{
 		Port p = h.PORTList.First(q => q.Name == port);
 		return Screen(h.MidX + (int)p.X, h.MidY + (int)p.Y);
+	}
+
+	// screen point a share t along a port's wire as the canvas draws it (a bezier bent out of each port by 0.618 of its length)
+	static Point OnWire(Port p, float t)
+	{
+		PointF a = new PointF(p.Owner.MidX + p.X, p.Owner.MidY + p.Y);
+		PointF d = new PointF(p.TargetPort.Owner.MidX + p.TargetPort.X, p.TargetPort.Owner.MidY + p.TargetPort.Y);
+		float len = (float)Math.Sqrt((a.X - d.X) * (a.X - d.X) + (a.Y - d.Y) * (a.Y - d.Y)) * 0.618f;
+		PointF b = Port.GetDirPoint(len, a, p.DirType), c = Port.GetDirPoint(len, d, p.TargetPort.DirType);
+		float u = 1 - t;
+		return Screen((int)(u * u * u * a.X + 3 * u * u * t * b.X + 3 * u * t * t * c.X + t * t * t * d.X),
+			(int)(u * u * u * a.Y + 3 * u * u * t * b.Y + 3 * u * t * t * c.Y + t * t * t * d.Y));
 	}
 
 	static T Find<T>(string name) where T : MyObject
@@ -205,7 +217,7 @@ public class MainWindowTests : IDisposable
 	}
 
 	[Fact]
-	public void Job2_ModuleFromTheLibraryMovesRotatesMirrorsIsRenamedAndDeleted()
+	public void Job2_ModuleFromTheLibraryMovesRotatesIsRenamedAndDeleted()
 	{
 		Open(null);
 		Menu("文件", "新建");
@@ -234,16 +246,11 @@ public class MainWindowTests : IDisposable
 		Assert.Equal(x0 + 60, h.SX);
 		Assert.Equal(y0 + 30, h.SY);
 
-		//its panel: rotate, mirror, rename, delete (confirmed)
+		//its panel: rotate, rename, delete (confirmed); mirroring has its own test
 		MyFileObjectPanel panel = (MyFileObjectPanel)h.VPanel;
 		int a = h.Angle;
 		panel.RolRightButton.MyMouseDown(panel.RolRightButton);
 		Assert.NotEqual(a, h.Angle);
-		if (panel.SwapButton != null) {
-			bool s = h.SwapPort;
-			panel.SwapButton.MyMouseDown(panel.SwapButton);
-			Assert.NotEqual(s, h.SwapPort);
-		}
 		panel.NameTextBox.Text = "灯2";
 		panel.NameTextBox.MyTextChanged(panel.NameTextBox);
 		Assert.Equal("灯2", h.Name);
@@ -254,8 +261,9 @@ public class MainWindowTests : IDisposable
 		Assert.DoesNotContain(h, P.myModuleList.ModuleList);
 	}
 
+	// a right click deletes the wire under the mouse, found on the canvas as it is now (a module moved, the view panned)
 	[Fact]
-	public void Job3_ClickingTwoPortsWiresThemAndAWrongPairIsRefused()
+	public void Job3_ClickingTwoPortsWiresThemAWrongPairIsRefusedAndARightClickDeletesAWire()
 	{
 		Open(Fresh("wire.linkboy"));
 		HardModule led = Find<HardModule>("指示灯"), uno = Find<HardModule>("控制器");
@@ -272,6 +280,18 @@ public class MainWindowTests : IDisposable
 		Click(b.X, b.Y);
 		Assert.Same(before, gnd.TargetPort);
 		Assert.Contains(Said, s => s.Contains("端口类型不同"));
+
+		Port pin = led.PORTList.First(q => q.Name == "PIN");
+		Settle();
+		Point c = Screen(led.MidX, led.MidY - led.Height / 4);
+		Drag(c.X, c.Y, c.X + 150, c.Y - 60);
+		Drag(1100, 700, 1060, 720);
+		Settle();
+		Point w = OnWire(pin, 0.25f);
+		Mouse("Move", w.X, w.Y);
+		Mouse("Down", w.X, w.Y, MouseButtons.Right);
+		Mouse("Up", w.X, w.Y, MouseButtons.Right);
+		Assert.Null(pin.TargetPort);
 	}
 
 	[Fact]
@@ -305,6 +325,29 @@ public class MainWindowTests : IDisposable
 		Drag(c.X, c.Y, P.myRecycler.X + 30, P.myRecycler.Y + 30);
 		Assert.DoesNotContain(f2, P.myModuleList.ModuleList);
 		Assert.Same(f1, forever.NextIns);
+	}
+
+	// 翻转 on the panel a click on the LED and on the key shows; the saved program opens mirrored
+	[Fact]
+	public void Job2_TheLedAndTheKeyAreMirroredFromTheirPanelsAndOpenMirrored()
+	{
+		Open(Fresh("mirror.linkboy"));
+		foreach (string name in new[] { "指示灯", "按钮" }) {
+			HardModule h = Find<HardModule>(name);
+			Point m = Screen(h.MidX, h.MidY - h.Height / 4);
+			Click(m.X, m.Y);
+			MyButton swap = ((MyFileObjectPanel)h.VPanel).SwapButton;
+			Assert.NotNull(swap);
+			Point s = Screen((int)(h.VPanel.X + swap.X + swap.Width / 2), (int)(h.VPanel.Y + swap.Y + swap.Height / 2));
+			Click(s.X, s.Y);
+			Assert.True(h.SwapPort, name);
+		}
+		string path = Dir + "mirrored.linkboy";
+		G.ccode.PathAndName = path;
+		Menu("文件", "保存");
+		W.OpenFile(path);
+		Assert.True(Find<HardModule>("指示灯").SwapPort);
+		Assert.True(Find<HardModule>("按钮").SwapPort);
 	}
 
 	[Fact]

@@ -6,6 +6,7 @@ using n_GUIset;
 using n_Language;
 using n_MyObject;
 using n_MainSystemData;
+using n_Recycler;
 using n_MyIns;
 using n_CondiEndIns;
 using n_EXP;

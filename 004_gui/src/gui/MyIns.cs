@@ -19,6 +19,7 @@ using n_FuncIns;
 using n_ExtIns;
 using n_EXP;
 using n_Shape;
+using n_Recycler;
 using n_Debug;
 using n_ImagePanel;
 using n_FloatPanel;

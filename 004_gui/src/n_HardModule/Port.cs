@@ -817,7 +817,7 @@ namespace n_HardModule
                 float x = Math.Abs((float)(x1 - x2));
                 float y = Math.Abs((float)(y1 - y2));
                 float all = (float)Math.Sqrt(x * x + y * y);
-                float len = all * 5 / 10;
+                float len = all * 0.618f;
                 if (MidPortIndex != -1)
                 {
                     len = 50;

@@ -28,6 +28,7 @@ using n_WaitIns;
 using n_EventIns;
 using n_ModuleLibPanel;
 using n_OS;
+using n_Recycler;
 
 namespace n_ImagePanel
 {
@@ -334,6 +335,7 @@ namespace n_ImagePanel
 			if(LineMap == null || LineMap.Width != Math.Max(Width, 1) || LineMap.Height != Math.Max(Height, 1)) {
 				LineMap = new Bitmap(Math.Max(Width, 1), Math.Max(Height, 1));
 				gl = Graphics.FromImage(LineMap);
+				myModuleList.NeedDrawLineMap = true;
 			}
 			gl.ResetTransform();
 			gl.ScaleTransform(AScale / 1024f, AScale / 1024f);
@@ -397,6 +399,7 @@ namespace n_ImagePanel
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			Focus();
+			myModuleList.NeedDrawLineMap = true;	//连线, 删线, 模块面板的操作都在按下时
 			LastX = e.X;
 			LastY = e.Y;
 			int wx = WorldX(e.X);
@@ -442,6 +445,7 @@ namespace n_ImagePanel
 		{
 			int wx = WorldX(e.X);
 			int wy = WorldY(e.Y);
+			myModuleList.NeedDrawLineMap = true;
 			isMousePress = false;
 			isMove = false;
 			GHead.MouseUp(e.X, e.Y);
@@ -459,6 +463,7 @@ namespace n_ImagePanel
 			int wx = WorldX(e.X);
 			int wy = WorldY(e.Y);
 			myRecycler.isMouseOn = myRecycler.isInside(e.X, e.Y);
+			if(isMousePress) myModuleList.NeedDrawLineMap = true;	//拖动模块或平移画布
 			if(SelPanel.isSelecting) {
 				SelPanel.Move(e.X, e.Y);
 			}
@@ -481,6 +486,7 @@ namespace n_ImagePanel
 
 		protected override void OnMouseWheel(MouseEventArgs e)
 		{
+			myModuleList.NeedDrawLineMap = true;
 			if(GHead.Scroll(e.X, e.Y, e.Delta / 4)) {
 				Invalidate();
 				return;
@@ -573,36 +579,6 @@ namespace n_ImagePanel
 			TakeMoIndex = -1;
 			TakePoIndex = -1;
 			RefreshLinePortName();
-		}
-	}
-
-	//=====================================================
-	//垃圾箱: 把指令拖到这里即删除 (屏幕坐标)
-	public class Recycler
-	{
-		public int X;
-		public int Y;
-		public int Width;
-		public int Height;
-		public bool isMouseOn;
-
-		public Recycler()
-		{
-			X = 20;
-			Width = 70;
-			Height = 70;
-		}
-
-		public bool isInside(float x, float y)
-		{
-			return x >= X && x <= X + Width && y >= Y && y <= Y + Height;
-		}
-
-		public void Draw(Graphics g)
-		{
-			Brush b = isMouseOn ? Brushes.IndianRed : Brushes.Silver;
-			g.FillEllipse(b, X, Y, Width, Height);
-			g.DrawString("回收站", GUIset.ExpFont, Brushes.White, new RectangleF(X, Y, Width, Height), GUIset.MidFormat);
 		}
 	}
 

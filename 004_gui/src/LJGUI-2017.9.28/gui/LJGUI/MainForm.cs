@@ -70,7 +70,6 @@ namespace n_MainForm
 			AddItem(m, "编译并下载", (s, e) => ControlCenter.Auto(true, true));
 			AddItem(m, "仿真", (s, e) => ControlCenter.Simulate());
 			AddItem(m, "调试", (s, e) => ControlCenter.Debug(true, true));
-			AddItem(m, "python 编译运行", (s, e) => ControlCenter.PyAuto(true, true, false));
 			m = AddMenu(menu, "工具");
 			AddItem(m, "模块示例", (s, e) => ShowExample());
 			AddItem(m, "生成的代码", (s, e) => G.CodeViewBox.Visible = true);
@@ -78,7 +77,6 @@ namespace n_MainForm
 			AddItem(m, "激活", (s, e) => G.PassBox.Run());
 			m = AddMenu(menu, "设置");
 			AddItem(m, "用户设置", (s, e) => G.USetBox.Run());
-			AddItem(m, "屏幕设置", (s, e) => G.ScreenSetBox.Show());
 			this.Controls.Add(menu);
 			this.MainMenuStrip = menu;
 
