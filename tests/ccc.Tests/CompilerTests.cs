@@ -151,14 +151,14 @@ public class CompilerTests
 			Assert.Matches(code, Data(r[0]));
 	}
 
-	// 字节码经 AVM.Run 装入虚拟机, 运行到 main 返回
+	// 字节码装入虚拟机, 运行到 main 返回 (不经 AVM 的窗体定时器, ccc 的测试不连接 X)
 	static void Run(byte[] code, int length)
 	{
 		VM.Init();
-		AVM.Init();
-		AVM.Run(code, length);
-		AVM.RunSteps(100000);
-		AVM.Close();
+		Array.Copy(code, VM.ByteCodeList, length);
+		VM.复位();
+		for (int i = 0; i < 100000 && !VM.isQuit && !VM.isError; i++)
+			VM.运行();
 	}
 
 	static uint Addr(string name)
