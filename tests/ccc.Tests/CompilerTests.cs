@@ -151,14 +151,14 @@ public class CompilerTests
 			Assert.Matches(code, Data(r[0]));
 	}
 
-	// 字节码装入虚拟机, 运行到 main 返回 (不经 AVM 的窗体定时器, ccc 的测试不连接 X)
+	// 字节码装入虚拟机, 由 AVM.RunSteps 运行到 main 返回 (不经 AVM 的窗体定时器, ccc 的测试不连接 X)
 	static void Run(byte[] code, int length)
 	{
 		VM.Init();
 		Array.Copy(code, VM.ByteCodeList, length);
 		VM.复位();
-		for (int i = 0; i < 100000 && !VM.isQuit && !VM.isError; i++)
-			VM.运行();
+		AVM.isRunning = true;
+		AVM.RunSteps(100000);
 	}
 
 	static uint Addr(string name)
