@@ -196,7 +196,7 @@ namespace n_FunctionAndVar
 						paraValues += VarList.Add( visit_NewVar ) + " ";
 					}
 				}
-				paraValues = paraValues.TrimEnd(' ');
+				if( paraValues != null ) paraValues = paraValues.TrimEnd(' ');
 			}
 
 			if( functype == "interrupt" || functype == "task" )
