@@ -159,7 +159,14 @@ namespace n_ConstString
             Int64 V2;
             if (!Int64.TryParse(Number1, out V1) || !Int64.TryParse(Number2, out V2))
             {
-                return (小数运算(OPIndex, OPName, decimal.Parse(Number1, CultureInfo.InvariantCulture), decimal.Parse(Number2, CultureInfo.InvariantCulture)));
+                decimal D1;
+                decimal D2;
+                if (!decimal.TryParse(Number1, NumberStyles.Number, CultureInfo.InvariantCulture, out D1) || !decimal.TryParse(Number2, NumberStyles.Number, CultureInfo.InvariantCulture, out D2))
+                {
+                    n_ET.ET.WriteParseError(OPIndex, "常量表达式中的运算项不是数值: " + Number1 + " " + OPName + " " + Number2);
+                    return (null);
+                }
+                return (小数运算(OPIndex, OPName, D1, D2));
             }
             Int64 V = 0;//给真实值时才判断范围
             switch (OPName)
@@ -217,7 +224,12 @@ namespace n_ConstString
             for (int i = 1; i < ParseNet.NodeSet[Child].Length; i += 2)
             {
                 string v = 表达式(int.Parse(ParseNet.NodeSet[Child][i]), UnitName);
-                Members[(i - 1) / 2] = Int64.Parse(v);
+                if (v == null) return (null);
+                if (!Int64.TryParse(v, out Members[(i - 1) / 2]))
+                {
+                    n_ET.ET.WriteParseError(int.Parse(ParseNet.NodeSet[Index][4]), "常量数组的成员应为整数: " + v);
+                    return (null);
+                }
             }
 
             //分量下标
@@ -279,7 +291,7 @@ namespace n_ConstString
                             case '"': Info += ((int)c) + ","; break;
                             case 'r': Info += "13,"; break;
                             case 'n': Info += "10,"; break;
-                            case 't': Info += "11,"; break;
+                            case 't': Info += "9,"; break;
                             case 'z': Info += "26,"; break;
                             default: n_ET.ET.WriteParseError(Index, "<字符串> 不支持的转义字符: " + c); break;
                         }
