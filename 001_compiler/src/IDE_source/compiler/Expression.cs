@@ -146,6 +146,7 @@ namespace n_Expression
 				return VarIndex;
 			}
 			
+			int WriteVar1 = Var1;
 			Var1 = 读取宏变量(Var1);
 			if(Var1 == -1)
 			{
@@ -160,8 +161,8 @@ namespace n_Expression
 			else //如果可以写回返回写回位置 
 			if( NeedWriteBack )
 			{
-				VarList.Get(Var1).IsComp = true;
-				赋值运算(Var1,VarIndex4);
+				VarList.Get(WriteVar1).IsComp = true;
+				赋值运算(WriteVar1,VarIndex4);
 				VarNode Temp = new VarNode();
 				Temp.SetTempValue("void",Deploy.VarLevel,OperIndex); 
 				int VarIndex = VarList.Add(Temp);
@@ -398,6 +399,7 @@ namespace n_Expression
 			{
 				return -1;
 			}
+			int WriteVar = Var;
 			Var = 读取宏变量(Var);
 			if(Var == -1)
 			{
@@ -461,8 +463,8 @@ namespace n_Expression
 			//最后一级时 同表达式返回
 			if(isComp)
 			{
-				赋值运算(Var,VarIndex2);
-				VarList.Get(Var).IsComp = true;
+				赋值运算(WriteVar,VarIndex2);
+				VarList.Get(WriteVar).IsComp = true;
 				VarNode Temp2 = new VarNode();
 				Temp2.SetTempValue("void",Deploy.VarLevel,VarIndex1); 
 				int VarIndex = VarList.Add(Temp2);
