@@ -253,7 +253,7 @@ namespace n_Box
             source.Append("\tAREA |.text|, CODE, READONLY\n");
             source.Append("\tENTRY\n");
             source.Append("Reset_Handler\n");
-            source.Append("\tb f" + MainLabel + "\n");
+            source.Append("\tb " + MainLabel + "\n");
 
 
             source.Append(Program + "\n");
@@ -451,7 +451,7 @@ namespace n_Box
                     for (int j = 0; j < ddata16.Length; j++)
                     {
                         int data16 = int.Parse(ddata16[j]);
-                        dest.Append((data16 % 256) + "," + (data16 / 256));
+                        dest.Append((data16 & 0xFF) + "," + ((data16 >> 8) & 0xFF));
 
                         if (j != ddata16.Length - 1) { dest.Append(","); }//中间的数据用逗号隔开
                     }
@@ -466,10 +466,10 @@ namespace n_Box
                     for (int j = 0; j < ddata32.Length; j++)
                     {
                         long ddata = GetStaticVarAddr(ddata32[j]);
-                        int data0 = checked((int)(ddata % 256)); ddata /= 256;
-                        int data1 = checked((int)(ddata % 256)); ddata /= 256;
-                        int data2 = checked((int)(ddata % 256)); ddata /= 256;
-                        int data3 = checked((int)(ddata % 256));
+                        int data0 = (int)(ddata & 0xFF); ddata >>= 8;
+                        int data1 = (int)(ddata & 0xFF); ddata >>= 8;
+                        int data2 = (int)(ddata & 0xFF); ddata >>= 8;
+                        int data3 = (int)(ddata & 0xFF);
                         dest.Append(data0 + "," + data1 + "," + data2 + "," + data3);
 
                         if (j != ddata32.Length - 1) { dest.Append(","); }//中间的数据用逗号隔开
@@ -566,7 +566,7 @@ namespace n_Box
                 {
                     dest.Append(ddata[j]);
 
-                    if (j % 40 == 39)//每40个字节折行一次
+                    if ((j % 40 == 39) && (j != ddata.Length - 1))//每40个字节折行一次
                     {
                         dest.Append("\n" + word + " ");
                     }
