@@ -9,8 +9,11 @@ namespace ccc
         public static void Main(string[] args)
         {
             Console.WriteLine("Hello World!");
-            Console.Write("Press any key to continue . . . ");
-            Console.ReadKey(true);
+            if(!Console.IsInputRedirected)
+            {
+                Console.Write("Press any key to continue . . . ");
+                Console.ReadKey(true);
+            }
             string SourceFile=null;
             if(args!=null&&args.Length>0)
             {
