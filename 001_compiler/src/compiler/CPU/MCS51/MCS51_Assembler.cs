@@ -6,6 +6,7 @@ using n_Number;
 using n_OS;
 using n_EQU;
 using i_Compiler;
+using System.Collections.Generic;
 
 namespace n_MCS51_Assembler
 {
@@ -318,10 +319,17 @@ namespace n_MCS51_Assembler
                 {
                     string find = EQU.GetValue(Code[i]);
                     //EQU只支持原格替换，不支持常量的运算
-                    if (find != null)
+                    HashSet<string> Seen = new HashSet<string>();
+                    while (find != null)
                     {
+                        if (!Seen.Add(Code[i]))
+                        {
+                            ET.WriteLineError(0, CLine, "符号循环定义: " + Code[i]);
+                            return "";
+                        }
                         Code[i] = find;
                         CanRep = false;
+                        find = EQU.GetValue(Code[i]);
                     }
                 }
             }
