@@ -79,6 +79,8 @@ namespace n_Number
             int Const2;
             int rr;
             string[] rst2;
+            try
+            {
             if (Const.IndexOf("+") != -1)
             {
                 rst = Const.Split('+');
@@ -193,6 +195,12 @@ namespace n_Number
                     ru %= rr;
                 }
                 Const = ru.ToString();
+            }
+            }
+            catch (System.Exception)
+            {
+                ET.WriteLineError(0, ErrorLine, "常量表达式无效: " + Const);
+                return "0";
             }
             //在没有运算符的情况下，其结果等于const本身.
             if (Const.Length > 5)//DEC.max=65535,超过5位
