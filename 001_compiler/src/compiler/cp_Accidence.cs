@@ -101,7 +101,7 @@ namespace n_Accidence
 
                                 if (Source[i] == '\'')
                                 {
-                                    if (Source[i - 1] != '\\')
+                                    if (Source[i - 1] != '\\' || Source[i - 2] == '\\')
                                     {
                                         StrBuilder.Append(Source[i]);
                                         break;
