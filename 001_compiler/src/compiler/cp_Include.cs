@@ -42,6 +42,8 @@ namespace n_Include
 
                 if (p == -1)
                 {
+                    if (DefineListLength == DefineList.Length)
+                        Array.Resize(ref DefineList, DefineList.Length * 2);
                     DefineList[DefineListLength] = new DefineNode(s1, s2, FileIndex);
                     DefineListLength++;
                 }
