@@ -131,6 +131,8 @@ namespace n_StructLink
                                 return;
                             }
                             ExistUnKnowType = true;
+                            Offset = -1;
+                            break;
                         }
                         else
                         {
