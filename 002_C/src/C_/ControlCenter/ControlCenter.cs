@@ -462,10 +462,11 @@ namespace n_ControlCenter{
 
             try {
                 if (port.BytesToRead != 0) {
-                    d = port.Read(buffer, 0, port.BytesToRead);
+                    byte[] rx = new byte[port.BytesToRead];
+                    d = port.Read(rx, 0, rx.Length);
                     if (d != 0) {
                         for (i = 0; i < d; i++) {
-                            b = buffer[i];
+                            b = rx[i];
                             AddByte(b);
                         }
                     }
