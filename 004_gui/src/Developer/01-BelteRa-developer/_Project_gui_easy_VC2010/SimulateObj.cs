@@ -192,6 +192,7 @@ namespace n_SimulateObj
 				if(Addr==4) month=Data;
 				if(Addr==5) week=Data;
 				if(Addr==6) year=Data;
+				if(day>DateTime.DaysInMonth(year,month)) day=DateTime.DaysInMonth(year,month);
 				
 				t=new DateTime(year,month,day,hour,minute,sencond);
 				
