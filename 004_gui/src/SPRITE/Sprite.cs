@@ -110,6 +110,11 @@ namespace n_Sprite
         }
         public void AddImage(string ImagePath)
         {
+            if (ILength == ImageList.Length)
+            {
+                Array.Resize(ref ImageList, ILength * 2);
+                Array.Resize(ref ImagePathList, ILength * 2);
+            }
             if (File.Exists(G.ccode.FilePath + ImagePath))
             {
                 Bitmap temp = new Bitmap(G.ccode.FilePath + ImagePath);
@@ -250,7 +255,7 @@ namespace n_Sprite
             {
                 g.DrawImage(temp, SX, SY, Width, Height);
             }
-            if (IIndex < ILength)
+            if (IIndex >= 0 && IIndex < ILength)
             {
                 if (ImageList[IIndex] == null)
                 {
