@@ -359,7 +359,7 @@ namespace n_GroupList {
 			if(!Inited) {
 				//初始化
 				SX=o.SX-pad;
-				SY=o.SY-pad;
+				SY=o.SY-pad-HeadSize;
 				EX=o.SX+o.Width+pad;
 				EY=o.SY+o.Height+pad;
 
