@@ -106,6 +106,8 @@ namespace n_MyTextBox
 			else if (c == '\r')		//回车键
 			{
 				MyControl.FocusObject = null;
+				s0 = Text;
+				s1 = "";
 			}
 
 			else if (c>=32)
@@ -121,6 +123,12 @@ namespace n_MyTextBox
 				}
 
 				s0 += c;
+			}
+
+			else
+			{
+				s0 = Text;
+				s1 = "";
 			}
 
 			//最终字符串更新
