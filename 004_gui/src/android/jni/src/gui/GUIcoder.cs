@@ -399,7 +399,7 @@ public static partial class GUIcoder
 				code += "\t" + ui.Name + ".OS_RolX = " + (ui.Width/2) + ";\n";
 				code += "\t" + ui.Name + ".OS_RolY = " + (ui.Height/2) + ";\n";
 				code += "\t" + ui.Name + ".X = " + (SX + ui.Width/2) + ";\n";
-				code += "\t" + ui.Name + ".Y = " + (SY - ui.Height/2) + ";\n";
+				code += "\t" + ui.Name + ".Y = " + (MyControl.Y_Default ? SY + ui.Height/2 : SY - ui.Height/2) + ";\n";
 				code += "\t" + ui.Name + ".宽度 = " + ui.Width + ";\n";
 				code += "\t" + ui.Name + ".高度 = " + ui.Height + ";\n";
 
