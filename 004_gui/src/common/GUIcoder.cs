@@ -428,11 +428,11 @@ namespace n_GUIcoder
                         ExtIns ins11 = (ExtIns) ((CondiEndIns) m).InsStart;
                         if (ins11.ShunXu)
                         {
-                            Code = Code + Tab + ModName + ".设置为下一个();\n";
+                            Code = Code + Tab + ins11.MyEXP.GetExpCode() + ".设置为下一个();\n";
                         }
                         else
                         {
-                            Code = Code + Tab + ModName + ".设置为上一个();\n";
+                            Code = Code + Tab + ins11.MyEXP.GetExpCode() + ".设置为上一个();\n";
                         }
                     }
                     if (Tab.Length != 0)
@@ -506,7 +506,7 @@ namespace n_GUIcoder
                 {
                     WaitIns ins4 = (WaitIns) m;
                     Code = Code + AddInsSim(Tab, ChipIndex, m);
-                    Code = Code + Tab + "while !(" + ins4.MyEXP.GetExpCode() + "): pass\n";
+                    Code = Code + Tab + "while not (" + ins4.MyEXP.GetExpCode() + "): pass\n";
                     m = m.NextIns;
                 }
                 else if (m is ForeverIns)
