@@ -96,6 +96,11 @@ namespace n_GUIcoder
                     }
 
                     cModule = GetModuleFromMacroFile(DllFilePath);
+                    if (cModule == null)
+                    {
+                        while (ConfigList[i][0] != "[组件结束]") i++;
+                        break;
+                    }
                 }
                 else if ((cConfig[0] == "[名称]"))
                 {
