@@ -445,6 +445,10 @@ namespace n_EXP
                 {
                     MessageBox.Show("ERROR:" + key);
                 }
+                if (ans == "")
+                {
+                    return JionEXP(e);
+                }
             }
             else
             {
