@@ -395,6 +395,10 @@ namespace n_MyIns
 						if(G.SimulateMode)
 						{
 							Warning.WarningMessage="仿真模式下无法删除模块, 请先结束仿真";
+							if(isNewTick==0)
+							{
+								isMousePress=false;
+							}
 							return;
 						}
 
