@@ -460,6 +460,10 @@ namespace n_SimPanel
 			for(int i=0;i<SLength;i++){
 				if(SList[i]!=null){
 					if(SList[i].Owner==hm){
+						n_SOblect.SObject pre=SList[i].O_Pre;
+						n_SOblect.SObject next=SList[i].O_Next;
+						next.O_Pre=pre;
+						pre.O_Next=next;
 						SList[i]=null;
 						Owner.Remove(hm.Name);
 						break;
