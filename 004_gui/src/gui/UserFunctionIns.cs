@@ -184,7 +184,7 @@ namespace n_UserFunctionIns
                       	if (ShowFollow) { ShowFollow=false; SetFollowVisible(ShowFollow); }
                       	//no switch follow
                       }
-                 else isEvent=false;
+                 else if (QString!=null) isEvent=false;
                  
                  if (QString!=null) UserName=QString;
                  
