@@ -240,7 +240,7 @@ namespace n_GVar
                         g.DrawString((n1 / 1024.0f).ToString("0.000"), GUIset.SimFont, Brushes.Black, SX, SY + 40);
 
                     }
-                    else if (VarType == "bool")
+                    else if (VarType == "bool" && Addr >= 0)
                     {
                         if (UserModule.BASE[Addr] == 0)
                             g.DrawString(Language.SIM_False, GUIset.SimFont, Brushes.Black, SX, SY + 40);
