@@ -291,6 +291,38 @@ namespace n_HardModule
                         break;
                 }
             }
+            for (int i = 0; i < ZWireList.Length; i++)
+            {
+                switch (Angle)
+                {
+                    case 0:
+                    case 180:
+                        ZWireList[i].X = -ZWireList[i].X;
+                        switch (ZWireList[i].DirType)
+                        {
+                            case E_DirType.RIGHT:
+                                ZWireList[i].DirType = E_DirType.LEFT;
+                                break;
+                            case E_DirType.LEFT:
+                                ZWireList[i].DirType = E_DirType.RIGHT;
+                                break;
+                        }
+                        break;
+                    case 90:
+                    case 270:
+                        ZWireList[i].Y = -ZWireList[i].Y;
+                        switch (ZWireList[i].DirType)
+                        {
+                            case E_DirType.UP:
+                                ZWireList[i].DirType = E_DirType.DOWN;
+                                break;
+                            case E_DirType.DOWN:
+                                ZWireList[i].DirType = E_DirType.UP;
+                                break;
+                        }
+                        break;
+                }
+            }
         }
 
         public override void Remove()
