@@ -708,6 +708,9 @@ namespace n_MyObjectList {
 								|| u.isClientControlPad))) {
 						continue;
 					}
+					if (((this.AutoLocationLength + 6) > this.AutoLocationList.Length)) {
+						System.Array.Resize(ref this.AutoLocationList, (this.AutoLocationList.Length * 2));
+					}
 					Pn0 = new AutoLocation(2);
 					Pn0.UIModule0 = u;
 					this.AutoLocationList[this.AutoLocationLength] = Pn0;
@@ -735,6 +738,9 @@ namespace n_MyObjectList {
 					foreach (MyObject m2 in this) {
 						if ((m2 is UIModule)) {
 							u2 = ((UIModule)(m2));
+							if (((this.AutoLocationLength + 2) > this.AutoLocationList.Length)) {
+								System.Array.Resize(ref this.AutoLocationList, (this.AutoLocationList.Length * 2));
+							}
 							if (((s == u2) 
 										|| (!u2.isGUIControl() 
 										|| (u2.isClientControlPad 
