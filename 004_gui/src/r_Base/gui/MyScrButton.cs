@@ -61,7 +61,7 @@ namespace n_MyScrButton
             {
                 g.DrawImage(this.BackImage, this.X, this.Y, this.Width, this.Height);
             }
-            else if (isMouseOn)
+            else if (isMouseOn && this.BackImage1 != null)
             {
                 g.DrawImage(this.BackImage1, this.X, this.Y, this.Width, this.Height);
             }
