@@ -73,7 +73,7 @@ namespace n_ScreenPanel
 				return;
 			}
 			isDown = false;
-			Rectangle r = SelectRect();
+			Rectangle r = Screen != null ? Rectangle.Intersect(SelectRect(), new Rectangle(Point.Empty, Screen.Size)) : SelectRect();
 			if(Screen != null && r.Width > 0 && r.Height > 0) {
 				Clipboard.SetImage(Screen.Clone(r, Screen.PixelFormat));
 			}
