@@ -114,6 +114,8 @@ namespace n_ModuleLibDecoder
           string FolderName = str.Remove( str.Length - 12 ).Remove( 0, 6 );
           string[] cols = ColorText.Split('-');
           Color c = Color.FromArgb(int.Parse(cols[0]), int.Parse(cols[1]), int.Parse(cols[2]));
+          bool outerIgnoreFold = ignoreFold;
+          string outerTempName = tempName;
           ignoreFold = ( LibConfig.IndexOf("\n" + FolderName + "\n") != -1);
           tempName = FolderName;
           
@@ -134,6 +136,8 @@ namespace n_ModuleLibDecoder
 
           Index++;
           ReadFolderToNode( Line, ref Index );
+          ignoreFold = outerIgnoreFold;
+          tempName = outerTempName;
           Index++;
           continue;
         }
