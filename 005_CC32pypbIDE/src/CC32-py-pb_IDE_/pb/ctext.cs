@@ -431,7 +431,7 @@ namespace n_ctext
             {
                 case 0x20A:
                     //控制鼠标滚轮
-                    if ((long)m.WParam > 0)
+                    if ((short)((long)m.WParam >> 16) > 0)
                     {
                         SendMessage(this.Handle, 182, 0, (System.IntPtr)(-4));
                     }
