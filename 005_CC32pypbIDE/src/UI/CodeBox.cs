@@ -175,6 +175,8 @@ namespace n_CodeBox
 				return;
 			
 			SendMessage(CodeText.Handle, WM_SETREDRAW, 0, IntPtr.Zero);
+			try
+			{
 			
 			
 			
@@ -252,9 +254,12 @@ namespace n_CodeBox
 			
 			CodeText.SelectionStart=selectbuffer;
 			CodeText.SelectionLength=selectLength;
-			
-			SendMessage(CodeText.Handle, WM_SETREDRAW, 1, IntPtr.Zero);
-			CodeText.Invalidate();
+			}
+			finally
+			{
+				SendMessage(CodeText.Handle, WM_SETREDRAW, 1, IntPtr.Zero);
+				CodeText.Invalidate();
+			}
 			
 			
 			
