@@ -242,7 +242,13 @@ namespace n_PyConstString
             
             if (passPoint != 0)
             {
-                return checked((uint)(float.Parse(Const) * 1000)) | 0x40000000; //XX.XXX
+                float fixedValue = float.Parse(Const) * 1000;
+                if (fixedValue >= 0x40000000)
+                {
+                    n_PyET.ET.WriteParseError(ErrorIndex, "数值过大: " + Const);
+                    return 0;
+                }
+                return checked((uint)fixedValue) | 0x40000000; //XX.XXX
             }
 
             return long.Parse(Const);
