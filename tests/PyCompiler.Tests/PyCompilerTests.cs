@@ -42,14 +42,14 @@ public class PyCompilerTests
 			"//__main__:\n" +
 			"//0 LOAD_CONST 0\n//1 STORE_FAST 4\n//2 LOAD_CONST 0\n//3 STORE_FAST 5\n" +
 			"//4 SETUP_LOOP 37\n//while_start_1:\n" +
-			"//5 LOAD_FAST 5\n//6 LOAD_CONST 3\n//7 COMPARE_OP 0\n//8 POP_JUMP_IF_FALSE 37\n" +
+			"//5 LOAD_FAST 5\n//6 LOAD_CONST 3\n//7 COMPARE_OP 0\n//8 POP_JUMP_IF_FALSE 36\n" +
 			"//9 LOAD_FAST 5\n//10 LOAD_CONST 1\n//11 COMPARE_OP 2\n//12 POP_JUMP_IF_FALSE 21\n" +
 			"//13 LOAD_FAST 4\n//14 LOAD_GLOBAL 1\n//15 LOAD_FAST 5\n//16 LOAD_CONST 10\n//17 CALL_FUNCTION\n" +
 			"//18 BINARY_ADD\n//19 STORE_FAST 4\n//20 JUMP_FORWARD 25\n//ifelse_2:\n" +
 			"//21 LOAD_FAST 4\n//22 LOAD_CONST 2\n//23 BINARY_FLOOR_DIVIDE\n//24 STORE_FAST 4\n//ifend_2:\n" +
 			"//25 LOAD_FAST 4\n//26 LOAD_CONST 2\n//27 BINARY_MULTIPLY\n//28 LOAD_FAST 4\n//29 LOAD_FAST 5\n//30 STORE_SUBSCR\n" +
 			"//31 LOAD_FAST 5\n//32 LOAD_CONST 1\n//33 BINARY_ADD\n//34 STORE_FAST 5\n" +
-			"//while_end_1:\n//35 JUMP_ABSOLUTE 5\n//36 POP_BLOCK\n//while_loop_end_1:\n" +
+			"//while_end_1:\n//35 JUMP_ABSOLUTE 5\n//while_cond_false_1:\n//36 POP_BLOCK\n//while_loop_end_1:\n" +
 			"//37 LOAD_CONST 0\n//38 RETURN_VALUE\n" +
 			"//add:\n//39 LOAD_FAST 2\n//40 LOAD_FAST 3\n//41 BINARY_ADD\n//42 RETURN_VALUE\n" +
 			"//43 LOAD_CONST 0\n//44 RETURN_VALUE\n", r);

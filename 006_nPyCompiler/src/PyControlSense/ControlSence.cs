@@ -147,7 +147,7 @@ namespace n_PyControlSence
             Deploy.AddCode("SETUP_LOOP while_loop_end_" + NowSenceNumber + "\n", Deploy.VarLevel - 1);
             Deploy.AddCode("while_start_" + NowSenceNumber + ":\n", Deploy.VarLevel - 1);
             Deploy.AddCode(BoolVar, Deploy.VarLevel);
-            Deploy.AddCode("POP_JUMP_IF_FALSE while_loop_end_" + NowSenceNumber + "\n", Deploy.VarLevel - 1);
+            Deploy.AddCode("POP_JUMP_IF_FALSE while_cond_false_" + NowSenceNumber + "\n", Deploy.VarLevel - 1);
 
             //((((((((((((((((((((执行子条件---如果为)))))))))))))))))))))
             //范畴语句
@@ -157,6 +157,7 @@ namespace n_PyControlSence
             //while结尾语句
             Deploy.AddCode("while_end_" + NowSenceNumber + ":\n", Deploy.VarLevel - 1);
             Deploy.AddCode("JUMP_ABSOLUTE while_start_" + NowSenceNumber + "\n", Deploy.VarLevel - 1);
+            Deploy.AddCode("while_cond_false_" + NowSenceNumber + ":\n", Deploy.VarLevel - 1);
             Deploy.AddCode("POP_BLOCK\n", Deploy.VarLevel - 1);
 
             Deploy.AddCode("while_loop_end_" + NowSenceNumber + ":\n", Deploy.VarLevel - 1);
