@@ -95,6 +95,7 @@ namespace n_PyStructLink
                     //计算结构体的大小
                     int Offset = 0;
                     string StoreType = null;
+                    bool MemberUnKnow = false;
 
                     //获取当前结构体的成员列表MemberList
                     MemberNode[] MemberList = StructList.Get(StructIndex).MemberList;
@@ -131,6 +132,7 @@ namespace n_PyStructLink
                                 return;
                             }
                             ExistUnKnowType = true;
+                            MemberUnKnow = true;
                         }
                         else
                         {
@@ -154,6 +156,7 @@ namespace n_PyStructLink
                         }
                     }
 
+                    if (MemberUnKnow) continue;
                     //把成员以及结构体反馈进结构体的属性
                     StructList.Get(StructIndex).Size=Offset;
                     StructList.Get(StructIndex).StoreType=StoreType;
