@@ -55,6 +55,8 @@ namespace n_PyStructList
             {
                 //尝试直接获取
                 int dotindex = Name.LastIndexOf(".");
+                if (dotindex == -1)
+                    return -1;
                 string uname = Name.Remove(dotindex);
                 string direct_fname = Name.Remove(0, dotindex);
                 int uid = n_PyUnitList.UnitList.GetIndex(uname);
