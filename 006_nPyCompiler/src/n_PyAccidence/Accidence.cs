@@ -69,7 +69,7 @@ namespace n_PyAccidence {
                                 i--; break; // 如果遇见源程序完毕 , 也不包括以源程序完毕作为引导符
                             }
                             if (Source[i] == '\'') {
-                                if (Source[i - 1] != '\\') {
+                                if (Source[i - 1] != '\\' || Source[i - 2] == '\\') {
                                     sb.Append(Source[i]);
                                     break; // 结尾的单引号也应包括
                                 }
@@ -260,7 +260,7 @@ namespace n_PyAccidence {
                     continue;
                 }
 
-                int FileIndex = w[i].FileIndex + 1;
+                int FileIndex = w[i].FileIndex;
                 int DefineNumber = top[FileIndex];
                 string sWord = w[i].Word;
                 bool FindNoSame = false; // 是否找到了可替换的变量
