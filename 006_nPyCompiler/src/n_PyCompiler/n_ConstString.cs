@@ -243,7 +243,7 @@ namespace n_PyConstString
                             case '"': Info += ((int)c) + ","; break;
                             case 'r': Info += "13,"; break;
                             case 'n': Info += "10,"; break;
-                            case 't': Info += "11,"; break;
+                            case 't': Info += "9,"; break;
                             case 'z': Info += "26,"; break;
                             default: n_PyET.ET.WriteParseError(Index, "<字符串> 不支持的转义字符: " + c); break;
                         }
