@@ -192,8 +192,15 @@ namespace n_PyInclude {
             if (Line.StartsWith(sc)) {
                 Line = Line.Remove(0, sc.Length);
                 int index = Line.IndexOf(' ');
-                string s1 = Line.Remove(index);
-                string s2 = Line.Remove(0, index + 1);
+                string s1;
+                string s2;
+                if (index == -1) {
+                    s1 = Line.TrimEnd('\r');
+                    s2 = "";
+                } else {
+                    s1 = Line.Remove(index);
+                    s2 = Line.Remove(0, index + 1);
+                }
                 DefineNodeList.Add(s1, s2, FileIndex);
                 return true;
             } else {
