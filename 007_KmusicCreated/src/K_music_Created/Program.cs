@@ -51,7 +51,13 @@ namespace n_Main
                 processStartInfo.FileName = Application.ExecutablePath;
                 processStartInfo.Arguments = string.Join(" ", args);
                 processStartInfo.Verb = "runas";
-                Process.Start(processStartInfo);
+                try
+                {
+                    Process.Start(processStartInfo);
+                }
+                catch (System.ComponentModel.Win32Exception)
+                {
+                }
                 Application.Exit();
             }
         }
