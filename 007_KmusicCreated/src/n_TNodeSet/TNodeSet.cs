@@ -193,6 +193,8 @@ namespace n_TNodeSet
         ////////////////////////////////
 		public void Add(int ToneIndex,int Time)
 		{
+			if(TNodeListLength >= TNodeList.Length)
+				Array.Resize(ref TNodeList, TNodeList.Length * 2);
 			int i;
 			for(i=0;i<TNodeListLength;i++)
 				if(TNodeList[i] == SelectedTNode)
@@ -210,6 +212,8 @@ namespace n_TNodeSet
 		/// 增加，但不显示，读取时用该函数而不用Add.
 		public void AddEnd(int ToneIndex, int Time, bool ly)
 		{
+			if(TNodeListLength >= TNodeList.Length)
+				Array.Resize(ref TNodeList, TNodeList.Length * 2);
 			TNodeList[TNodeListLength] = new n_Node.TNode(this, ToneIndex, Time);
 			TNodeList[TNodeListLength].LianYin = ly;
 			TNodeListLength++;
