@@ -10,6 +10,7 @@ namespace n_VersionConvert
         public static string Get(string m)
         {
             ToneList = new Node[500];
+            ToneNumber = 0;
             DecodeArray(m);
             return "我的音乐\n" + Convert();
         }
@@ -34,6 +35,7 @@ namespace n_VersionConvert
 				}
 			}
 			ToneNumber=0;
+			ToneList = new Node[Length];
 			for(int i=0;i<Length;)
 			{
 				Int32 value0 = Value[i];
