@@ -183,6 +183,7 @@ namespace n_EnginePair
                     string mFilePath = OS.ModuleLibPath + LineA[i];
 
                     HardModule HM = GUIcoder.GetModuleFromMacroFile(mFilePath);
+                    if (HM == null) continue;
 
                     HMA[nCur++] = HM;
                     if (maxWidth < HM.Width)
