@@ -57,6 +57,7 @@ namespace n_FunctionList
             if(fIndex==-1)//Name在函数列表中没有找到
             {
                 int fLastDot=Name.LastIndexOf(".");
+                if(fLastDot==-1) return -1;
                 string fUnitName=Name.Remove(fLastDot);//元件名称
                 string fMemberName=Name.Remove(0,fLastDot);//类型名称要查询的元件类型名称及类型成员.中类型成员名称
                 int fIndex2=UnitList.GetIndex(fUnitName);
