@@ -60,6 +60,7 @@ namespace n_StructList
             if(fIndex==-1)//未找到指定类型名称
             {
                 int fLastDot=Name.LastIndexOf(".");
+                if(fLastDot==-1) return -1;
                 string fUnitName=Name.Remove(fLastDot);
                 int fIndex2=UnitList.GetIndex(fUnitName);//获取类型名称的元件的序号
                 if(fIndex2==-1)
