@@ -160,6 +160,16 @@ public class MusicFormTests
         f.Close();
     }
 
+    // A score of more than 500 notes opens whole and takes more notes from the piano.
+    [Fact]
+    public void LongScoreOpensAndTakesMoreNotes()
+    {
+        MusicForm f = Open("歌\n254,0,1,253,68,127,100,126,0," + string.Concat(Enumerable.Repeat("60,4,", 600)) + "\n\n");
+        Key(f, 40);
+        Assert.Equal(601, TNodeSet.SelectedTNode.owner.TNodeListLength);
+        f.Close();
+    }
+
     [Fact]
     public void BadNoteValueShowsTheErrorBar()
     {

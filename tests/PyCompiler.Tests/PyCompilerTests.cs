@@ -55,6 +55,22 @@ public class PyCompilerTests
 			"//43 LOAD_CONST 0\n//44 RETURN_VALUE\n", r);
 	}
 
+	// #define 只有名字时没有值; 字符 '\\' 之后的行照常编译
+	[Fact]
+	public void DefineWithoutValueAndEscapedBackslash()
+	{
+		Assert.Equal("//__main__:\n//0 LOAD_CONST 92\n//1 STORE_FAST 1\n//2 LOAD_CONST 1\n//3 STORE_FAST 2\n//4 LOAD_CONST 0\n//5 RETURN_VALUE\n",
+			Compile("#define DEBUG\nc = '\\\\'\nd = 1\n"));
+	}
+
+	// 小数常数存为 数值*1000, 其标志位之下放不下的报错
+	[Fact]
+	public void TooLargeDecimalIsReported()
+	{
+		Assert.Null(Compile("x = 2000000.0\n"));
+		Assert.Contains("第1行有错: 数值过大: 2000000.0", n_PyET.ET.Show());
+	}
+
 	[Fact]
 	public void SyntaxErrorIsReportedWithLine()
 	{

@@ -93,6 +93,14 @@ public class CompilerTests
 		Assert.Contains("85E0809300010895", Data(File.ReadAllText(path + "1.hex")));
 	}
 
+	// 形参只有引用类型时报错 (不崩溃)
+	[Fact]
+	public void ReferenceParameterIsReported()
+	{
+		Assert.Null(Compiler.Compile(Write("#setcpu VM\nuint8 a;\nvoid f( ->uint8 p )\n{\n}\nvoid main()\n{\n\tf( a );\n}\n"), 0));
+		Assert.Contains("第3行有错: 形参不能为引用类型", ET.Show());
+	}
+
 	[Fact]
 	public void UndeclaredNameIsReportedWithItsLine()
 	{
@@ -122,6 +130,9 @@ public class CompilerTests
 	{
 		Assert.Null(Compiler.Compile(Write("#setcpu VM\nuint8 a;\nvoid f()\n{\n\ta = 1;\n}\n"), 0));
 		Assert.Contains("#.main", ET.Show());
+		// 其后还有芯片时, 第一个芯片没有 #.start
+		Assert.Null(Compiler.Compile(Write("#setcpu VM\nvoid main0()\n{\n}\n#setcpu MEGA328\n#resetcompiler\nvoid main1()\n{\n}\n#.start = main1;\n"), 0));
+		Assert.Contains("第1行有错: 起始函数未定义", ET.Show());
 	}
 
 	[Fact]
@@ -217,6 +228,23 @@ public class CompilerTests
 			Assert.Equal(-300, VM.Mem.Get_sint16(Addr("w")));
 			Assert.Equal(10, VM.Mem.Get_uint8(Addr("x")));
 		}
+	}
+
+	// 结构体的成员可以是其后定义的结构体: B 长 4 (A 长 3, 再加 z), x[1].z 在 x 之后第 7 个字节
+	[Fact]
+	public void StructMemberOfAStructDefinedLater()
+	{
+		CompilesFor("VM", "struct B\n{\n\tstruct A q;\n\tuint8 z;\n}\nstruct A\n{\n\tuint8 p;\n\tuint16 r;\n}\n[struct B*2] x;\nvoid main()\n{\n\tx[1].z = 7;\n}\n");
+		Assert.Equal(7, VM.Mem.Get_uint8(Addr("x") + 7));
+	}
+
+	// 字符 '\\' 之后同一行的代码照常编译; 字符串里的 \t 是 9
+	[Fact]
+	public void EscapedBackslashAndTab()
+	{
+		CompilesFor("VM", "[#.code uint8*?] s = \"a\\tb\";\nuint8 a;\nuint8 b;\nvoid main()\n{\n\ta = '\\\\'; b = s[1];\n}\n");
+		Assert.Equal(92, VM.Mem.Get_uint8(Addr("a")));
+		Assert.Equal(9, VM.Mem.Get_uint8(Addr("b")));
 	}
 
 	// 连接到另一个常量的常量取那个常量的值 (生成的程序: 模块.driver.ID = 模块_simsurport_ID;)
