@@ -57,6 +57,12 @@ public class CanvasTests
 			.Invoke(p, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
 	}
 
+	static void Key(ImagePanel p, char c)
+	{
+		typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance)
+			.Invoke(p, new object[] { new KeyPressEventArgs(c) });
+	}
+
 	static FuncIns NewIns(ImagePanel p, int x, int y)
 	{
 		FuncIns f = new FuncIns();
@@ -149,11 +155,17 @@ public class CanvasTests
 		int nx = (int)v.VPanel.X + 10, ny = (int)v.VPanel.Y + 10;
 		Mouse(p, "Down", nx, ny);
 		Mouse(p, "Up", nx, ny);
-		typeof(Control).GetMethod("OnKeyPress", BindingFlags.NonPublic | BindingFlags.Instance)
-			.Invoke(p, new object[] { new KeyPressEventArgs('K') });
+		Key(p, 'K');
 
 		Assert.Equal("K", v.Name);
 		Assert.Equal("?void @FLOW 返回 ( ?int32 @VAR K )", f.MyEXP.Get());
+
+		// Enter after a new click into the name box (which selects it all) keeps the name
+		nx = (int)v.VPanel.X + 10; ny = (int)v.VPanel.Y + 10;
+		Mouse(p, "Down", nx, ny);
+		Mouse(p, "Up", nx, ny);
+		Key(p, '\r');
+		Assert.Equal("K", ((n_VarPanel.VarPanel)v.VPanel).NameTextBox.Text);
 	}
 
 	[Fact]

@@ -163,6 +163,25 @@ public class DocumentTests
 		Assert.True(pasted.isSelect);
 	}
 
+	// a list loop inside another: each loop's end moves on its own list
+	[Fact]
+	public void NestedListLoopsEachMoveOnTheirOwnList()
+	{
+		ImagePanel p = NewCanvas();
+		EventIns e = Add(p, new EventIns());
+		e.SetUserValue("EV1", null, "按键_按下", 100, 100, 0, false);
+		ExtIns a = Add(p, new ExtIns());
+		a.SetUserValue("X1", null, "?module @VAR 列表A", 100, 140, 0);
+		ExtIns b = Add(p, new ExtIns());
+		b.SetUserValue("X2", null, "?module @VAR 列表B", 100, 180, 0);
+		e.NextIns = a; a.PreIns = e; a.NextIns = b; b.PreIns = a;
+		b.InsEnd = End(p, b, b, 220);
+		a.InsEnd = End(p, a, b.InsEnd, 260);
+		e.InsEnd = End(p, e, a.InsEnd, 300);
+		string code = GUIcoder.GetUserCode(false, 0, p.myModuleList);
+		Assert.Contains("\t\t\t列表B.设置为下一个();\n\t\t}\n\t\t列表A.设置为下一个();\n\t}\n", code);
+	}
+
 	[Fact]
 	public void MissingModuleFileIsSkippedAndTheRestOpens()
 	{

@@ -69,6 +69,22 @@ public class ModuleTests
 		Assert.False(new SimModule(NewModule(0), 1).isMotor);
 	}
 
+	// a module removed from the simulation is taken out of the scene's drawing chain
+	[Fact]
+	public void ModuleRemovedFromTheSceneLeavesItsDrawingChain()
+	{
+		DocumentTests.NewCanvas();
+		n_SimForm.SimForm f = new n_SimForm.SimForm();
+		HardModule hm = NewModule(SimModule.SimType_Motor);
+		hm.Name = "M1";
+		hm.ImageName = "";
+		f.SPanel.Add(hm);
+		Assert.Same(hm, n_SimPanel.SimPanel.O_Start.O_Next.Owner);
+		f.SPanel.Remove(hm);
+		Assert.Same(n_SimPanel.SimPanel.O_End, n_SimPanel.SimPanel.O_Start.O_Next);
+		f.Dispose();
+	}
+
 	[Fact]
 	public void KeyboardModuleCountsTriggersByInterval()
 	{
