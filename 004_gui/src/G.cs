@@ -86,7 +86,7 @@ public static class G
 
     public static MusicForm MusicBox;
 
-    public static n_ImageEditForm.Form1 BitmapBox;
+    public static n_ImageEditForm.ImageEditForm BitmapBox;
 
     public static LatticeForm LatticeBox;
 
@@ -154,7 +154,7 @@ public static class G
             GUIcoder.Init();
             VersionSwitch.Init();
             G.FlashBox = new FlashForm();
-            G.BitmapBox = new n_ImageEditForm.Form1(null);
+            G.BitmapBox = new n_ImageEditForm.ImageEditForm(null);
             G.BitmapBox.SingleMode = false;
             G.SimBox = new SimForm();
             if (G.AutoRunMode)

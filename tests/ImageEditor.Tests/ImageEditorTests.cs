@@ -37,9 +37,9 @@ public class ImageEditorTests
 		typeof(Control).GetMethod("OnMouse" + ev, BindingFlags.NonPublic | BindingFlags.Instance)
 			.Invoke(p, new object[] { new MouseEventArgs(b, 1, sx + x, sy + y, 0) });
 	}
-	static Form1 Open(string path)
+	static ImageEditForm Open(string path)
 	{
-		Form1 f = new Form1(path);
+		ImageEditForm f = new ImageEditForm(path);
 		f.Show();
 		f.checkHighQ.Checked = false;
 		return f;
@@ -53,7 +53,7 @@ public class ImageEditorTests
 	[Fact]
 	public void StartsBlankWithoutFileAndPaintsBeforeAnyImage()
 	{
-		Form1 f = new Form1(null);
+		ImageEditForm f = new ImageEditForm(null);
 		Assert.Equal(Color.White.ToArgb(), f.EditPanel.BackBitmap.GetPixel(3, 3).ToArgb());
 		ImageEditPanel empty = new ImageEditPanel(f, 50, 50);
 		using (Bitmap b = new Bitmap(50, 50))
@@ -65,14 +65,14 @@ public class ImageEditorTests
 	public void PenDrawsAndSaveKeepsItAcrossReopen()
 	{
 		string path = TempImage(Color.Red, Color.Blue);
-		Form1 f = Open(path);
+		ImageEditForm f = Open(path);
 		f.buttonPen.PerformClick();
 		Click(f.EditPanel, 5, 5);
 		Assert.Equal(Color.Black.ToArgb(), f.EditPanel.BackBitmap.GetPixel(5, 5).ToArgb());
 		Assert.Equal(Color.Red.ToArgb(), f.EditPanel.BackBitmap.GetPixel(8, 8).ToArgb());
 
 		f.SaveImage(path);
-		Form1 again = new Form1(path);
+		ImageEditForm again = new ImageEditForm(path);
 		Assert.Equal(Color.Black.ToArgb(), again.EditPanel.BackBitmap.GetPixel(5, 5).ToArgb());
 		Assert.Equal(Color.Blue.ToArgb(), again.EditPanel.BackBitmap.GetPixel(15, 5).ToArgb());
 	}
@@ -80,7 +80,7 @@ public class ImageEditorTests
 	[Fact]
 	public void BucketFillsOnlyWithinTolerance()
 	{
-		Form1 f = Open(TempImage(Color.FromArgb(200, 0, 0), Color.FromArgb(210, 0, 0)));
+		ImageEditForm f = Open(TempImage(Color.FromArgb(200, 0, 0), Color.FromArgb(210, 0, 0)));
 		f.buttonBucket.PerformClick();
 		Click(f.EditPanel, 2, 2);
 		Assert.Equal(Color.Black.ToArgb(), f.EditPanel.BackBitmap.GetPixel(9, 9).ToArgb());
@@ -94,7 +94,7 @@ public class ImageEditorTests
 	[Fact]
 	public void EraserEyedropperAndUndo()
 	{
-		Form1 f = Open(TempImage(Color.Red, Color.Blue));
+		ImageEditForm f = Open(TempImage(Color.Red, Color.Blue));
 		f.buttonEraser.PerformClick();
 		Click(f.EditPanel, 5, 5);
 		Assert.Equal(0, f.EditPanel.BackBitmap.GetPixel(5, 5).A);
@@ -112,7 +112,7 @@ public class ImageEditorTests
 	[Fact]
 	public void ShapesTakeTwoClicks()
 	{
-		Form1 f = Open(TempImage(Color.White, Color.White));
+		ImageEditForm f = Open(TempImage(Color.White, Color.White));
 		f.buttonLine.PerformClick();
 		Click(f.EditPanel, 1, 5);
 		Assert.Equal(Color.White.ToArgb(), f.EditPanel.BackBitmap.GetPixel(10, 5).ToArgb());
@@ -129,7 +129,7 @@ public class ImageEditorTests
 	[Fact]
 	public void FlipRotateAndWheel()
 	{
-		Form1 f = Open(TempImage(Color.Red, Color.Blue));
+		ImageEditForm f = Open(TempImage(Color.Red, Color.Blue));
 		f.buttonSwapX.PerformClick();
 		Assert.Equal(Color.Blue.ToArgb(), f.EditPanel.BackBitmap.GetPixel(2, 2).ToArgb());
 

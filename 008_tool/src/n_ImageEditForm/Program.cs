@@ -25,7 +25,7 @@ namespace n_ImageEditForm
 				file=temp.Trim(' ');
 			}
 
-			Application.Run(new Form1(file));
+			Application.Run(new ImageEditForm(file));
 		}
 	}
 }

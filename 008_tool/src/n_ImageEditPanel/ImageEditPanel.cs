@@ -92,13 +92,13 @@ namespace n_ImageEditPanel
 		//绘线工具
 		public bool AutoLine;
 
-		private Form1 Fm;
+		private ImageEditForm Fm;
 
 		//旋转
 		public bool isRol;
 		public Bitmap RolTempBitmap;
 		#endregion
-		public ImageEditPanel(Form1 fm,int Width,int Height)
+		public ImageEditPanel(ImageEditForm fm,int Width,int Height)
 		{
 			Fm=fm;
 			this.BorderStyle=BorderStyle.None;

@@ -9,7 +9,7 @@ using n_ImageEditPanel;
 namespace n_ImageEditForm
 {
 	//图片编辑器主窗口
-	public class Form1:System.Windows.Forms.Form
+	public class ImageEditForm:System.Windows.Forms.Form
 	{
 		public bool SingleMode;//true:独立运行，false:作为主程序的对话框
 		public string FilePath;
@@ -22,7 +22,7 @@ namespace n_ImageEditForm
 		public TrackBar trackBarRol;
 		Color PenColor;
 
-		public Form1(string file)
+		public ImageEditForm(string file)
 		{
 			SingleMode=true;
 			this.Text="图片编辑器";
@@ -74,7 +74,7 @@ namespace n_ImageEditForm
 
 			this.Controls.Add(EditPanel);
 			this.Controls.Add(tools);
-			this.FormClosing+=new FormClosingEventHandler(Form1_FormClosing);
+			this.FormClosing+=new FormClosingEventHandler(ImageEditForm_FormClosing);
 
 			PenColor=Color.Black;
 			SetTool(2,PenColor);
@@ -237,7 +237,7 @@ namespace n_ImageEditForm
 			SaveImage(FilePath);
 		}
 
-		void Form1_FormClosing(object sender,FormClosingEventArgs e)
+		void ImageEditForm_FormClosing(object sender,FormClosingEventArgs e)
 		{
 			//作为主程序的对话框时只隐藏
 			if(!SingleMode && e.CloseReason==CloseReason.UserClosing)
