@@ -257,67 +257,36 @@ namespace n_HardModule
         {
             SwapPort = !SwapPort;
 
-            for (int i = 0; i < PORTList.Length; i++)
+            foreach (Port[] list in new Port[][] { PORTList, ZWireList })
+            for (int i = 0; i < list.Length; i++)
             {
                 switch (Angle)
                 {
                     case 0:
                     case 180:
                         //嵌入式中的交换
-                        PORTList[i].X = -PORTList[i].X;
-                        switch (PORTList[i].DirType)
+                        list[i].X = -list[i].X;
+                        switch (list[i].DirType)
                         {
                             case E_DirType.RIGHT:
-                                PORTList[i].DirType = E_DirType.LEFT;
+                                list[i].DirType = E_DirType.LEFT;
                                 break;
                             case E_DirType.LEFT:
-                                PORTList[i].DirType = E_DirType.RIGHT;
+                                list[i].DirType = E_DirType.RIGHT;
                                 break;
                         }
                         break;
                     case 90:
                     case 270:
                         //嵌入式中的交换
-                        PORTList[i].Y = -PORTList[i].Y;
-                        switch (PORTList[i].DirType)
+                        list[i].Y = -list[i].Y;
+                        switch (list[i].DirType)
                         {
                             case E_DirType.UP:
-                                PORTList[i].DirType = E_DirType.DOWN;
+                                list[i].DirType = E_DirType.DOWN;
                                 break;
                             case E_DirType.DOWN:
-                                PORTList[i].DirType = E_DirType.UP;
-                                break;
-                        }
-                        break;
-                }
-            }
-            for (int i = 0; i < ZWireList.Length; i++)
-            {
-                switch (Angle)
-                {
-                    case 0:
-                    case 180:
-                        ZWireList[i].X = -ZWireList[i].X;
-                        switch (ZWireList[i].DirType)
-                        {
-                            case E_DirType.RIGHT:
-                                ZWireList[i].DirType = E_DirType.LEFT;
-                                break;
-                            case E_DirType.LEFT:
-                                ZWireList[i].DirType = E_DirType.RIGHT;
-                                break;
-                        }
-                        break;
-                    case 90:
-                    case 270:
-                        ZWireList[i].Y = -ZWireList[i].Y;
-                        switch (ZWireList[i].DirType)
-                        {
-                            case E_DirType.UP:
-                                ZWireList[i].DirType = E_DirType.DOWN;
-                                break;
-                            case E_DirType.DOWN:
-                                ZWireList[i].DirType = E_DirType.UP;
+                                list[i].DirType = E_DirType.UP;
                                 break;
                         }
                         break;
