@@ -247,6 +247,16 @@ public class CompilerTests
 		Assert.Equal(9, VM.Mem.Get_uint8(Addr("b")));
 	}
 
+	// #define 只替换完整的名字, 不替换更长的名字和字符串中的; $k$ 这样的名字在名字中也替换
+	[Fact]
+	public void DefineReplacesWholeNames()
+	{
+		CompilesFor("VM", "#define N 3\n#define $k$ 4\n[#.code uint8*?] s = \"N\";\nuint8 NN;\nuint8 x_$k$;\nuint8 c;\nvoid main()\n{\n\tNN = N;\n\tx_$k$ = $k$;\n\tc = s[0];\n}\n");
+		Assert.Equal(3, VM.Mem.Get_uint8(Addr("NN")));
+		Assert.Equal(4, VM.Mem.Get_uint8(Addr("x_4")));
+		Assert.Equal('N', VM.Mem.Get_uint8(Addr("c")));
+	}
+
 	// 连接到另一个常量的常量取那个常量的值 (生成的程序: 模块.driver.ID = 模块_simsurport_ID;)
 	[Fact]
 	public void ConstantLinkTakesTheLinkedValue()

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace n_Include
 {
@@ -70,6 +71,11 @@ namespace n_Include
                 }
             }
 
+            //名字的边界: 不在两个字母或数字之间 ($chip$ 这样的名字在 task_$chip$ 中也替换)
+            const String NameEdge = "(?!(?<=\\w)\\w)";
+            //字符串和字符常量, 其中的内容不替换
+            const String Literal = "\"(\\\\.|[^\"\\\\])*\"|'(\\\\.|[^'\\\\])*'|";
+
             static public String Replace(String Line)
             {
                 Int32 i;
@@ -77,7 +83,7 @@ namespace n_Include
                 for (i = 0; i < DefineListLength; ++i)
                 {
                     if (DefineList[i].Enable != 0)
-                        Line = Line.Replace(DefineList[i].DefName, DefineList[i].TargetName);
+                        Line = Regex.Replace(Line, Literal + NameEdge + Regex.Escape(DefineList[i].DefName) + NameEdge, m => m.Value[0] == '"' || m.Value[0] == '\'' ? m.Value : DefineList[i].TargetName);
                 }
                 return Line;
             }
