@@ -55,12 +55,14 @@ public class PyCompilerTests
 			"//43 LOAD_CONST 0\n//44 RETURN_VALUE\n", r);
 	}
 
-	// #define 只有名字时没有值; 字符 '\\' 之后的行照常编译
+	// #define 只有名字时没有值; 字符 '\\' 之后的行照常编译; 宏只替换完整的名字, 不替换更长的名字和字符中的
 	[Fact]
 	public void DefineWithoutValueAndEscapedBackslash()
 	{
 		Assert.Equal("//__main__:\n//0 LOAD_CONST 92\n//1 STORE_FAST 1\n//2 LOAD_CONST 1\n//3 STORE_FAST 2\n//4 LOAD_CONST 0\n//5 RETURN_VALUE\n",
 			Compile("#define DEBUG\nc = '\\\\'\nd = 1\n"));
+		Assert.Equal("//__main__:\n//0 LOAD_CONST 3\n//1 STORE_FAST 1\n//2 LOAD_CONST 78\n//3 STORE_FAST 2\n//4 LOAD_CONST 0\n//5 RETURN_VALUE\n",
+			Compile("#define N 3\nNN = N\nc = 'N'\n"));
 	}
 
 	// 小数常数存为 数值*1000, 其标志位之下放不下的报错

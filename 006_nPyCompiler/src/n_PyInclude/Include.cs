@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using n_PyWordList;
 using n_PyWordNode;
 using n_PyUseFileList;
@@ -75,10 +76,16 @@ namespace n_PyInclude {
                 }
             }
 
+            // 名字的边界: 不在两个字母或数字之间 ($chip$ 这样的名字在 task_$chip$ 中也替换)
+            const string NameEdge = @"(?!(?<=\w)\w)";
+            // 字符串和字符常量 , 其中的内容不替换
+            const string Literal = @"""(\\.|[^""\\])*""|'(\\.|[^'\\])*'|";
+
             public static string Replace(string Line) {
                 for (int i = 0; i < DefineListLength; i++) {
                     if (DefineList[i].Enable != INCLUDE_DISABLE) {
-                        Line = Line.Replace(DefineList[i].DefName, DefineList[i].TargetName);
+                        Line = Regex.Replace(Line, Literal + NameEdge + Regex.Escape(DefineList[i].DefName) + NameEdge,
+                            m => m.Value[0] == '"' || m.Value[0] == '\'' ? m.Value : DefineList[i].TargetName);
                     }
                 }
                 return Line;
