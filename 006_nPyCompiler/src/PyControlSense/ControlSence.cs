@@ -185,6 +185,8 @@ namespace n_PyControlSence
             int MidIndex = int.Parse(ParseNet.NodeSet[Index][3]);
             string MidVar = 计算整型表达式(MidIndex);
 
+            Deploy.AddCode(MidVar, Deploy.VarLevel);
+
             分支判断(Index, CurrentSense, MidVar);
         }
 
@@ -210,16 +212,24 @@ namespace n_PyControlSence
                     return;
                 }
 
+                //判据变量与分支值不等时跳到下一分支, 判据变量留在栈上供下一分支比较
+                Deploy.AddCode("DUP_TOP\n" + BranchVar + "COMPARE_OP 2\n", Deploy.VarLevel);
+                Deploy.AddCode("POP_JUMP_IF_FALSE case_" + ControlIndex + "_" + i + "\n", Deploy.VarLevel - 1);
+                Deploy.AddCode("POP_TOP\n", Deploy.VarLevel);
+
                 //范畴语句
                 int RealCodeIndex = int.Parse(ParseNet.NodeSet[BranchSence][4]);
                 Deploy.语句列表(RealCodeIndex, ControlIndex);
 
                 Deploy.跳转("end_" + ControlIndex);
+                Deploy.AddCode("case_" + ControlIndex + "_" + i + ":\n", Deploy.VarLevel - 1);
             }
            
             //最后一名的Else语句
+            Deploy.AddCode("POP_TOP\n", Deploy.VarLevel);
             int ElseBranchIndex = int.Parse(ParseNet.NodeSet[Index][9]);
             Deploy.语句列表(ElseBranchIndex, ControlIndex);
+            Deploy.AddCode("end_" + ControlIndex + ":\n", Deploy.VarLevel - 1);
         }
 
 

@@ -232,6 +232,7 @@ namespace n_PyDeploy
         }
         public static void 跳转(string Label)
         {
+            AddCode("JUMP_ABSOLUTE " + Label + "\n", VarLevel - 1);
         }
         public static void AddCode(string code, int varleval)
         {
