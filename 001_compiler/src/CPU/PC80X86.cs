@@ -34,6 +34,7 @@ namespace n_PC80X86_Assembler {
 
             Compiler.CompilingStep(9);
             Compiler.CompilingStep(10);
+            File.WriteAllText(Info.WorkingDirectory + OS.PATH_S + "result.asm", Source);
             Info.FileName = "ml.exe";
             Info.Arguments = "/c /coff result.asm";
             Process Pro = Process.Start(Info);
@@ -44,7 +45,8 @@ namespace n_PC80X86_Assembler {
             Pro = Process.Start(Info);
             while (!Pro.HasExited) { }
 
-            string ExeFileName = "";
+            //EXE文件放在源文件旁边, 与源文件同名
+            string ExeFileName = Path.ChangeExtension(n_UseFileList.UseFileList.GetPath(0), ".exe");
             if (!File.Exists(OS.SystemRoot + "compiler" + OS.PATH_S + "CPU" + OS.PATH_S + "PC80X86" + OS.PATH_S + "result.exe")) {
                 n_ET.ET.ShowError("汇编出错! 未生成EXE文件");
                 return null;
