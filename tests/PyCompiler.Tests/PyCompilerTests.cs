@@ -65,6 +65,20 @@ public class PyCompilerTests
 			Compile("#define N 3\nNN = N\nc = 'N'\n"));
 	}
 
+	// #include "文件" 取程序文件所在文件夹中的文件
+	[Fact]
+	public void IncludeTakesTheFileBesideTheProgram()
+	{
+		string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "py_" + System.Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(dir);
+		System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "lib.py"), "d = 7\n");
+		System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "main.py"), "#include \"lib.py\"\nc = 2\n");
+		n_PyCompiler.Compiler.SimTempSource = null;
+		string r = n_PyCompiler.Compiler.Compile(System.IO.Path.Combine(dir, "main.py"));
+		Assert.False(n_PyET.ET.isErrors(), n_PyET.ET.Show());
+		Assert.StartsWith("//__main__:\n//0 LOAD_CONST 7\n//1 STORE_FAST 1\n//2 LOAD_CONST 2\n", r);
+	}
+
 	// 小数常数存为 数值*1000, 其标志位之下放不下的报错
 	[Fact]
 	public void TooLargeDecimalIsReported()

@@ -14,13 +14,18 @@ namespace n_PyAccidence {
             int Last = -1; // 上一个非空行
             for (int n = 0; n < Lines.Length; n++) {
                 string Line = CutComment(Lines[n]).TrimEnd(' ', '\t', '\r');
+                // 被包含文件的起始标志和序号 (\x01 n) 在行首, 结束标志 (\x02) 独占一行, 都不是语句
+                int Flag = 0;
+                while (Flag + 1 < Line.Length && Line[Flag] == '\x01') {
+                    Flag += 2;
+                }
                 int Width = 0;
-                int c = 0;
+                int c = Flag;
                 for (; c < Line.Length && (Line[c] == ' ' || Line[c] == '\t'); c++) {
                     Width = Line[c] == '\t' ? Width / 8 * 8 + 8 : Width + 1;
                 }
-                if (c == Line.Length) {
-                    Lines[n] = "";
+                if (c == Line.Length || Line[c] == '\x02') {
+                    Lines[n] = c == Line.Length ? Line.Substring(0, Flag) : Line;
                     continue;
                 }
                 if (Open) {

@@ -132,7 +132,7 @@ namespace n_PyInclude {
             {
                 string path = CurrentFilePath;
                 //取 当前文件所在的文件夹
-                path = path.Remove(path.LastIndexOf("\\") + 1);
+                path = path.Remove(path.LastIndexOfAny(new char[] { '\\', n_OS.OS.PATH_SC }) + 1);
                 CurrentFilePathDirectory = path;
             }
 
