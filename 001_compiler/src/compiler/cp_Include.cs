@@ -83,7 +83,7 @@ namespace n_Include
                 for (i = 0; i < DefineListLength; ++i)
                 {
                     if (DefineList[i].Enable != 0)
-                        Line = Regex.Replace(Line, Literal + NameEdge + Regex.Escape(DefineList[i].DefName) + NameEdge, m => m.Value[0] == '"' || m.Value[0] == '\'' ? m.Value : DefineList[i].TargetName);
+                        Line = DefineList[i].Pattern.Replace(Line, m => m.Value[0] == '"' || m.Value[0] == '\'' ? m.Value : DefineList[i].TargetName);
                 }
                 return Line;
             }
@@ -94,10 +94,12 @@ namespace n_Include
                 public String DefName;
                 public String TargetName;
                 public Int32 Enable;
+                public Regex Pattern;
                 public DefineNode(String s1, String s2, Int32 findex)
                 {
                     FileIndex = findex;
                     DefName = s1;
+                    Pattern = new Regex(Literal + NameEdge + Regex.Escape(s1) + NameEdge);
                     TargetName = s2;
                     Enable = 2;
                 }

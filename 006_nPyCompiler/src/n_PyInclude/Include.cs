@@ -31,9 +31,11 @@ namespace n_PyInclude {
                 public string DefName; // 宏定义名
                 public string TargetName; // 宏的目标名
                 public int Enable; // 启用状态
+                public Regex Pattern; // 找出宏定义名
                 public DefineNode(string s1, string s2, int findex) {
                     FileIndex = findex;
                     DefName = s1;
+                    Pattern = new Regex(Literal + NameEdge + Regex.Escape(s1) + NameEdge);
                     TargetName = s2;
                     Enable = INCLUDE_ENABLE;
                 }
@@ -84,7 +86,7 @@ namespace n_PyInclude {
             public static string Replace(string Line) {
                 for (int i = 0; i < DefineListLength; i++) {
                     if (DefineList[i].Enable != INCLUDE_DISABLE) {
-                        Line = Regex.Replace(Line, Literal + NameEdge + Regex.Escape(DefineList[i].DefName) + NameEdge,
+                        Line = DefineList[i].Pattern.Replace(Line,
                             m => m.Value[0] == '"' || m.Value[0] == '\'' ? m.Value : DefineList[i].TargetName);
                     }
                 }
